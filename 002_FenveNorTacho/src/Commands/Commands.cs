@@ -17,7 +17,10 @@ namespace FenveNor.Tacho.Commands
         /// Bit 64 is left unused; bit 128 marks that a further flag byte follows, as VehicleFlag1
         /// and VehicleFlag2 repeat it.
         /// </summary>
-        AnotherFlagset = 128
+        AnotherFlagset = 128,
+        DriverAv = Driver,
+        CoDriverAv = CoDriver,
+        Extended = AnotherFlagset
     }
 
     /// <summary>
@@ -29,7 +32,8 @@ namespace FenveNor.Tacho.Commands
         None = 0,
         DriverAllowWarning = 1,
         CoDriverAllowWarning = 2,
-        AnotherFlagset = 128
+        AnotherFlagset = 128,
+        Extended = AnotherFlagset
     }
 
     [Flags()]

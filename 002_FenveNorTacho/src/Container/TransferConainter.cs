@@ -96,10 +96,10 @@ namespace FenveNor.Tacho.Container
         public byte[] GetBytes()
         {
             System.Collections.Generic.List<byte> Transfer = new System.Collections.Generic.List<byte>();
-            Transfer.AddRange(FenveNor.Tacho.DataConverter.setbytes_1((byte)this.Command));
+            Transfer.AddRange(FenveNor.DataConverter.setbytes_1((byte)this.Command));
             // The length is taken from Data.Length, not from the DataLength field, so the header
             // always matches the payload written.
-            Transfer.AddRange(FenveNor.Tacho.DataConverter.UIntToBytes((UInt32)this.Data.Length));
+            Transfer.AddRange(FenveNor.DataConverter.UIntToBytes((UInt32)this.Data.Length));
             if (this.Data.Length > 0)
             {
                 Transfer.AddRange(this.Data);

@@ -261,17 +261,21 @@ namespace FenveNor.Tacho.NCommands
         }
 
     }
-    class DataHelper
+}
+
+namespace FenveNor.Tacho
+{
+    public static class DataHelper
     {
         /// <summary>
         /// DateTime.MinValue is used as the marker for "not set".
         /// </summary>
-        internal static bool CheckSholdSerializeDateTime(DateTime Field) { return Field != DateTime.MinValue; }
+        public static bool CheckSholdSerializeDateTime(DateTime Field) { return Field != DateTime.MinValue; }
 
         /// <summary>
         /// For the newer format: null or empty becomes null, so the property is omitted.
         /// </summary>
-        internal static string GetSetStringValue(string v)
+        public static string GetSetStringValue(string v)
         {
             if (String.IsNullOrEmpty(v)) return null;
             return v;
@@ -279,7 +283,7 @@ namespace FenveNor.Tacho.NCommands
         /// <summary>
         /// For the older format: null or empty becomes "", never null.
         /// </summary>
-        internal static string GetSetStringValue2(string v)
+        public static string GetSetStringValue2(string v)
         {
             if (String.IsNullOrEmpty(v)) return "";
             return v;

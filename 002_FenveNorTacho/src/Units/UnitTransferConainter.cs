@@ -47,7 +47,7 @@ namespace FenveNor.Tacho.Units
         public UnitTransferConainter(byte[] RecivedData)
         {
             Command = (Units.UnitCommandCode)RecivedData[0];
-            DataLength = FenveNor.Tacho.Units.DataConverter.getbytes_short(RecivedData, 1);
+            DataLength = FenveNor.DataConverter.getbytes_short(RecivedData, 1);
             // Rejects a negative length, or a buffer with fewer than length bytes after offset 5.
             // A zero length is accepted and gives an empty Data array.
             if (DataLength < 0 || (DataLength > 0 && RecivedData.Length - 5 < DataLength))

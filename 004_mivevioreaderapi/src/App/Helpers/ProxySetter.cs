@@ -1,6 +1,6 @@
 using System.Net;
 
-namespace PelnoNex.Service
+namespace mivevio.reader.api.App.Helpers
 {
     public class ProxySetter
     {
