@@ -12,7 +12,7 @@ namespace mivevio.reader.pcsc
     {
         private static Boolean ServiceAcInit = false;
 
-        static NavServiceCore SrvC = new NavServiceCore();
+        static SyrotorServiceCore SrvC = new SyrotorServiceCore();
 
         private CLArguments commandlineargutemts;
 #pragma warning disable IDE0044 // Add readonly modifier
@@ -63,8 +63,8 @@ namespace mivevio.reader.pcsc
 
             // Every start replaces the static core with a new one and initializes it in service
             // mode before Start runs.
-            SrvC = new NavServiceCore();
-            SrvC.Init(isService: true);
+            SrvC = new SyrotorServiceCore();
+            SrvC.Init(RunFromService: true);
 
             // Lets a logoff or OS shutdown stop the core through OnStop.
             SystemEvents.SessionEnding += new SessionEndingEventHandler(SystemEvents_SessionEnding);

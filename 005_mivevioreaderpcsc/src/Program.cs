@@ -422,7 +422,7 @@ namespace mivevio.reader.pcsc
                     Console.WriteLine("Type exit and press enter to close the application!");
 
                     mivevio.reader.api.App.DataManager.SConfigurator.DisplayMessagesToConsole = true;
-                    var syrotor_service_core = new SyrotorServiceContainer(Arguments);
+                    var syrotor_service_core = new NavServiceContainer(Arguments);
                      
                     syrotor_service_core.DoOnStart(args);
 
@@ -437,14 +437,14 @@ namespace mivevio.reader.pcsc
                     // manager did not start.
                     if (RunSAsService)
                     {
-                        ServiceBase.Run(new SyrotorServiceContainer(Arguments));
+                        ServiceBase.Run(new NavServiceContainer(Arguments));
                     }
                     else
                     {
                         Console.WriteLine(SERVICE_NAME + " starting...");
                         Console.WriteLine("Type exit and press enter to close the application!");
 
-                        var syrotor_service_core = new SyrotorServiceContainer(Arguments);
+                        var syrotor_service_core = new NavServiceContainer(Arguments);
 
                         syrotor_service_core.DoOnStart(args);
 
@@ -527,8 +527,8 @@ namespace mivevio.reader.pcsc
                                 {
                                     if (cfg.connections.namedpipe.CanUseThisEntry())
                                     {
-                                        // Both entries count only off Unix, so on Unix this branch
-                                        // always reports that no connection option is configured.
+                                        // Named pipes count only off Unix; TCP counts everywhere,
+                                        // as in the core's Start.
                                         if (System.Environment.OSVersion.Platform.Equals(PlatformID.Unix) == false)
                                         {
                                             any_tunnel_has_sucess = true;
@@ -540,10 +540,7 @@ namespace mivevio.reader.pcsc
                                 {
                                     if (cfg.connections.tcpsocket.CanUseThisEntry())
                                     {
-                                        if (System.Environment.OSVersion.Platform.Equals(PlatformID.Unix) == false)
-                                        {
-                                            any_tunnel_has_sucess = true;
-                                        }
+                                        any_tunnel_has_sucess = true;
                                     }
                                 }
                             }

@@ -1,6 +1,6 @@
-using nav.smartcard.api.Smartcard;
-using nav.smartcard.api.Smartcard.Iso7816;
-using nav.smartcard.api.Smartcard.Monitoring;
+using syrotor.smartcard.api.Smartcard;
+using syrotor.smartcard.api.Smartcard.Iso7816;
+using syrotor.smartcard.api.Smartcard.Monitoring;
 using mivevio.reader.api;
 using mivevio.reader.api.App;
 using mivevio.reader.api.App.Helpers;
@@ -8,6 +8,7 @@ using mivevio.reader.api.Apdu;
 using mivevio.reader.api.Apdu.Commands;
 using mivevio.reader.api.Extensions;
 using mivevio.reader.api.Model;
+using PelnoNex.Service.InterCom;
 using System;
 using System.Linq;
 using CommandApdu = mivevio.reader.api.Apdu.CommandApdu;
@@ -614,7 +615,7 @@ namespace mivevio.reader.pcsc
                             // Case 2 GET DATA with class FF is a PC/SC reader-level command
                             // answered by the reader itself. It works without a card-specific
                             // application.
-                            nav.smartcard.api.Smartcard.Iso7816.CommandApdu commandApdu = new nav.smartcard.api.Smartcard.Iso7816.CommandApdu(IsoCase.Case2Short, sCardReader.Protocol)
+                            syrotor.smartcard.api.Smartcard.Iso7816.CommandApdu commandApdu = new syrotor.smartcard.api.Smartcard.Iso7816.CommandApdu(IsoCase.Case2Short, sCardReader.Protocol)
                             {
                                 CLA = 0xFF,
                                 Instruction = InstructionCode.GetData,
@@ -640,7 +641,7 @@ namespace mivevio.reader.pcsc
                                     receiveBuffer,
                                     receiveBuffer.Length);
 
-                                nav.smartcard.api.Smartcard.Iso7816.ResponseApdu response = new nav.smartcard.api.Smartcard.Iso7816.ResponseApdu(receiveBuffer, bytesReceived, IsoCase.Case2Short, sCardReader.Protocol);
+                                syrotor.smartcard.api.Smartcard.Iso7816.ResponseApdu response = new syrotor.smartcard.api.Smartcard.Iso7816.ResponseApdu(receiveBuffer, bytesReceived, IsoCase.Case2Short, sCardReader.Protocol);
                                 if (response.HasData)
                                     command.response = response.GetData();
                                 command.fullapduresponse = response.FullApdu;

@@ -15,6 +15,7 @@ using mivevio.reader.api.App.Helpers;
 using System.Text.RegularExpressions;
 using mivevio.reader.api.Model;
 using mivevio.reader.api.Data;
+using PelnoNex.Service.InterCom;
 
 namespace mivevio.reader.pcsc
 {

@@ -16,7 +16,7 @@ namespace mivevio.reader.pcsc.Connections
 		Transferdata _Frame = new Transferdata();
 		List<Transferdata> _Frames = new List<Transferdata>();
 
-		internal NavServiceCore Host { get; set; }
+		internal SyrotorServiceCore Host { get; set; }
 		internal delegate void NotifyDelegate(string Title, string Body);
 		/// <summary>
 		/// send notifies to connection-provider
@@ -57,7 +57,7 @@ namespace mivevio.reader.pcsc.Connections
 		/// <param name="connectionIndex"></param>
 		/// <param name="Host"></param>
 		/// <param name="Port"></param>
-		internal virtual void Start(string connectionIndex, string Host, int Port) {
+		internal virtual void Start(string connectionIndex, string Host = null, int Port = 0) {
 		}
 		/// <summary>
 		/// shut down the connection

@@ -12,7 +12,7 @@ namespace mivevio.reader.pcsc.Connections
     /// </summary>
     internal class MivevioLocalClient : IBaseClientConnection {
         private NamedPipeClient<byte[]> _client;
-        internal override void Start(string connectionIndex, string Host, int Port) {
+        internal override void Start(string connectionIndex, string Host = null, int Port = 0) {
             base.Start(connectionIndex, Host, Port);
             ConnectionIndex = connectionIndex;
             // Connects to the named pipe on the local machine; every connection of this type uses
