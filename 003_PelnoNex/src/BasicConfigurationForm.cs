@@ -1,4 +1,5 @@
 using System;
+using Navigator.TabControl;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
@@ -18,7 +19,7 @@ using System.Diagnostics;
 using PelnoNex.Service.Config;
 using PelnoNex.Service.InterCom;
 using System.Runtime.InteropServices;
-using PelnoNex.Service.InterCom.InterStructcs.JsonData;
+using static PelnoNex.Service.InterCom.InterStructcs.JsonData;
 using static PelnoNex.Service.InterCom.ClientInterpretor;
 using PelnoNex.Service;
 using PelnoNex.Toast;

@@ -1,4 +1,5 @@
 using System;
+using Navigator.TabControl;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -6,13 +7,13 @@ using System.Windows.Forms;
 using FenveNor;
 using FenveNor.Tacho;
 using FenveNor.Tacho.Commands;
-using PelnoNex.Helper;
 using PelnoNex.Service;
 using PelnoNex.Service.Config;
-using PelnoNex.Service.InterCom.InterStructcs.JsonData;
+using static PelnoNex.Service.InterCom.InterStructcs.JsonData;
 using PelnoNex.Toast;
 using Newtonsoft.Json.Linq;
 using NGettext;
+using ReaderStateEvent = PelnoNex.Service.InterCom.InterStructcs.JsonData.ReaderStateEvent;
 
 namespace PelnoNex
 {

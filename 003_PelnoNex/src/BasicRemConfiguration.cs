@@ -1,5 +1,6 @@
-using NavigatorTachoDisplay;
 using System;
+using PelnoNex.Service;
+using Navigator.TabControl;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;

@@ -11,6 +11,8 @@ using System.Reflection;
 using FenveNor;
 using nav.reader.ini;
 using mivevio.reader.api;
+using mivevio.reader.api.App.Helpers;
+using mivevio.reader.api.App.Helpers.Win32;
 using Newtonsoft.Json;
 using PelnoNex.Service;
 using PelnoNex.ConsoleOut;

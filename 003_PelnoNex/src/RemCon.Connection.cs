@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PelnoNex.Service;
 
 namespace PelnoNex {
     public class RemConInfo {

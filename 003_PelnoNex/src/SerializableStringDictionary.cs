@@ -21,10 +21,13 @@ namespace PelnoNex
 
 		public void ReadXml(XmlReader reader)
 		{
-			// Stops at the end tag named after this type, so the element that holds the pairs must
-			// carry that name.
-			while (reader.Read() && !(reader.NodeType == XmlNodeType.EndElement && reader.LocalName == this.GetType().Name))
+			// Reads the Pair elements up to the end of the element that holds them; an empty one
+			// holds none.
+			int depth = reader.Depth;
+			if (reader.IsEmptyElement) { reader.Read(); return; }
+			while (reader.Read() && !(reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth))
 			{
+				if (reader.NodeType != XmlNodeType.Element) continue;
 				String k = reader["Name"];
 				// Pairs without a Name attribute are rejected. A missing Value is stored as null.
 				// On duplicate names the last pair wins.
@@ -34,6 +37,7 @@ namespace PelnoNex
 
 				this[k] = v;
 			}
+			reader.Read();
 		}
 
 		public void WriteXml(XmlWriter writer)

@@ -1,11 +1,8 @@
 using System;
+using PelnoNex.Service;
 using System.Threading;
 using System.IO;
 using System.Collections.Generic;
-using mivevio.reader.api.ModelConvert;
-using mivevio.reader.api.ModelConvert.Mapper;
-using mivevio.reader.api.ModelConvert.Data;
-using mivevio.reader.api.Model.Files.DDDFiles;
 using FenveNor.Tacho;
 using FenveNor.Tacho.NCommands;
 using mivevio.reader.api.Model;

@@ -1,8 +1,8 @@
 using PelnoNex.Service;
 using PelnoNex.Service.Config;
 using PelnoNex.Service.InterCom;
-using PelnoNex.Service.InterCom.InterStructcs;
-using PelnoNex.Service.InterCom.InterStructcs.JsonData;
+using static PelnoNex.Service.InterCom.InterStructcs;
+using static PelnoNex.Service.InterCom.InterStructcs.JsonData;
 using PelnoNex.Service.WebSockets;
 using PelnoNex.Toast;
 using PelnoNex.UI;
@@ -20,6 +20,13 @@ using System.ServiceProcess;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using Assistant = FenveNor.Tacho.NCommands.Assistant;
+using CommandAcknowledgment = FenveNor.Tacho.Commands.CommandAcknowledgment;
+using CommandRefAcknowledgment = FenveNor.Tacho.Commands.CommandRefAcknowledgment;
+using Event = FenveNor.Tacho.Commands.Event;
+using SmartCardCommand = FenveNor.Tacho.NCommands.SmartCardCommand;
+using Vehicle = FenveNor.Tacho.NCommands.Vehicle;
+using ReaderStateEvent = PelnoNex.Service.InterCom.InterStructcs.JsonData.ReaderStateEvent;
 
 namespace PelnoNex {
 
@@ -1269,7 +1276,7 @@ namespace PelnoNex {
                     if (ev.data.StartsWith("["))
                     {
                         List<MivevioConfig> configs = PusherHelper.Deserialize<List<MivevioConfig>>(ev.data);
-                        ConfigManagerData Data1 = PelnoNex.Internal.CfgMan.InterComDataToConfig(configs);
+                        ConfigManagerData Data1 = Internal.CfgMan.InterComDataToConfig(configs);
                         ClientInternal.ClientInterpretor.UpdateConfig(Data1, ConnectionIndex);
                     }
                     else
@@ -1279,7 +1286,7 @@ namespace PelnoNex {
                         MivevioConfig config = PusherHelper.Deserialize<MivevioConfig>(ev.data);
                         var x = new List<MivevioConfig>();
                         x.Add(config);
-                        ConfigManagerData Data1 = PelnoNex.Internal.CfgMan.InterComDataToConfig(x);
+                        ConfigManagerData Data1 = Internal.CfgMan.InterComDataToConfig(x);
                         ClientInternal.ClientInterpretor.UpdateConfig(Data1, ConnectionIndex);
                     }
                 }

@@ -78,6 +78,8 @@ namespace FenveNor.Tacho.Commands
         None = 0,
         Folder = 1,
         Digidown = 2,
-        DirectRead = 3
+        DirectRead = 3,
+        LSE = 4,
+        Unknown = 255
     }
 }

@@ -12,6 +12,9 @@ namespace FenveNor.Tacho.Commands
         CompanyCard = 4,
         ManufacturingCard = 5,
         VehicleUnit = 6,
-        RFIDTag = 7
+        RFIDTag = 7,
+        VDO = 8,
+        UNK = 9,
+        EGK = 10
     }
 }

@@ -1,18 +1,20 @@
 using System;
+using NCommands = FenveNor.Tacho.NCommands;
 using FenveNor.Tacho.Commands;
-using FenveNor.Tacho.DeviceComm;
 using WebSocketSharp;
 using System.Windows.Forms;
 using FenveNor.Tacho.Container;
-using Nav.Shared.Structcs;
 using FenveNor.Tacho;
 using FenveNor;
 using PelnoNex.Service.WebSockets;
 using Newtonsoft.Json;
-using PelnoNex.Service.InterCom.InterStructcs.JsonData;
+using static PelnoNex.Service.InterCom.InterStructcs.JsonData;
 using System.Collections.Generic;
 using System.Runtime.Remoting.Messaging;
 using System.Linq;
+using LogMessage = FenveNor.Tacho.Commands.LogMessage;
+using ReaderStateEvent = PelnoNex.Service.InterCom.InterStructcs.JsonData.ReaderStateEvent;
+using DataHelper = FenveNor.Tacho.DataHelper;
 
 namespace PelnoNex.Service
 {
@@ -22,7 +24,7 @@ namespace PelnoNex.Service
         TransferConainter mContainer = new TransferConainter();
         WebSocket connection;
 
-        LoginAck lastLoginAck = null;
+        LoginAck lastLoginAck = default(LoginAck);
         public LoginAck LastLoginAck
         {
             get
@@ -346,13 +348,13 @@ namespace PelnoNex.Service
                 case CommandCode.ClientReport:
                     HandleCommand(new ClientReport(UC.Data, ref _useless___BytesReaded));
                     break;
-                case CommandCode.ClientSettings:
+                case CommandCode.ClientSetting:
                     HandleCommand(new ClientSettings(UC.Data, ref _useless___BytesReaded));
                     break;
                 case CommandCode.CommandAcknowledgment:
                     HandleCommand(new CommandAcknowledgment(UC.Data, ref _useless___BytesReaded));
                     break;
-                case CommandCode.CommandIdAcknowledgment:
+                case CommandCode.CommandAcknowledgmentWithId:
                     HandleCommand(new CommandIdAcknowledgment(UC.Data, ref _useless___BytesReaded));
                     break;
                 case CommandCode.CompanyCardCommand:
@@ -385,7 +387,7 @@ namespace PelnoNex.Service
                 case CommandCode.UploadFileRef:
                     HandleCommand(new UploadFileRef(UC.Data, ref _useless___BytesReaded));
                     break;
-                case CommandCode.EventData:
+                case CommandCode.JSONContainer:
                     try
                     {
                         // The EventData payload is UTF-8 JSON with the same array or single-event
@@ -533,7 +535,7 @@ namespace PelnoNex.Service
                         data = PusherHelper.GetJsonFromObject(NCommands.Assistant.From(lItem.Assistant))
                     });
                 }
-                if (lItem.Type == ChangeItemType.FastVehicle)
+                if (lItem.Type == ChangeItemType.VehicleFast)
                 {
                     preEv.events.Add(new Event()
                     {

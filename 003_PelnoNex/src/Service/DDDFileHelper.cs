@@ -1,10 +1,8 @@
-using FenveNor.Request;
 using FenveNor.Tacho;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using nav.DDD.DDD_Base.DDDSignature;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
 
@@ -198,7 +196,7 @@ namespace PelnoNex.Service
                         // On a container failure, upf is rebuilt from the file system so Name and
                         // Createt are still usable. Parsing the raw bytes is then skipped, because
                         // PhaseMessage is no longer empty.
-                        upf.Src = FenveNor.Tacho.ExtCommands.UploadSourceType.Unkown;
+                        upf.Src = FenveNor.Tacho.ExtCommands.UploadSourceType.None;
                         upf.SrcInfo = new FenveNor.Tacho.ExtCommands.UploadInfo();
                         upf.File = new FenveNor.Tacho.Commands.UploadFile();
 
@@ -208,7 +206,7 @@ namespace PelnoNex.Service
                         {
                             upf.File.Data = data;
                         }
-                        upf.File.Source = FenveNor.Tacho.Commands.UploadFileSource.Unkown;
+                        upf.File.Source = FenveNor.Tacho.Commands.UploadFileSource.Unknown;
                         upf.File.Createt = _FILE.CreationTimeUtc;
                         upf.File.Name = _FILE.Name;
 
@@ -226,7 +224,7 @@ namespace PelnoNex.Service
                     }
                     catch (Exception e)
                     {
-                        upf.Src = FenveNor.Tacho.ExtCommands.UploadSourceType.Unkown;
+                        upf.Src = FenveNor.Tacho.ExtCommands.UploadSourceType.None;
                         upf.SrcInfo = new FenveNor.Tacho.ExtCommands.UploadInfo();
                         upf.File = new FenveNor.Tacho.Commands.UploadFile();
 
@@ -236,7 +234,7 @@ namespace PelnoNex.Service
                         {
                             upf.File.Data = data;
                         }
-                        upf.File.Source = FenveNor.Tacho.Commands.UploadFileSource.Unkown;
+                        upf.File.Source = FenveNor.Tacho.Commands.UploadFileSource.Unknown;
                         upf.File.Createt = _FILE.CreationTimeUtc;
                         upf.File.Name = _FILE.Name;
 
@@ -260,7 +258,7 @@ namespace PelnoNex.Service
             {
                 // Raw files have no container, so source and source info are set to the unknown
                 // defaults.
-                upf.Src = FenveNor.Tacho.ExtCommands.UploadSourceType.Unkown;
+                upf.Src = FenveNor.Tacho.ExtCommands.UploadSourceType.None;
                 upf.SrcInfo = new FenveNor.Tacho.ExtCommands.UploadInfo();
                 try
                 {
@@ -272,7 +270,7 @@ namespace PelnoNex.Service
                     {
                         upf.File.Data = System.IO.File.ReadAllBytes(File);
                     }
-                    upf.File.Source = FenveNor.Tacho.Commands.UploadFileSource.Unkown;
+                    upf.File.Source = FenveNor.Tacho.Commands.UploadFileSource.Unknown;
                     upf.File.Createt = _FILE.CreationTimeUtc;
                     upf.File.Name = _FILE.Name;
                 }
@@ -285,7 +283,7 @@ namespace PelnoNex.Service
                     {
                         upf.File.Data = System.IO.File.ReadAllBytes(File);
                     }
-                    upf.File.Source = FenveNor.Tacho.Commands.UploadFileSource.Unkown;
+                    upf.File.Source = FenveNor.Tacho.Commands.UploadFileSource.Unknown;
                     upf.File.Createt = _FILE.CreationTimeUtc;
                     upf.File.Name = _FILE.Name;
                 }
@@ -416,20 +414,20 @@ namespace PelnoNex.Service
                 if (DDD.cardUnitClass.ef_application_identification.cardType == nav.DDD.DDDClass.EquipmentType.COMPANY_CARD)
                 {
                     ReturnItem.PhaseState = true;
-                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.COMPANY_CARD;
+                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.CompanyCard;
                 }
                 if (DDD.cardUnitClass.ef_application_identification.cardType == nav.DDD.DDDClass.EquipmentType.DRIVER_CARD)
                 {
-                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.DRIVER_CARD;
+                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.DriverCard;
                 }
                 if (DDD.cardUnitClass.ef_application_identification.cardType == nav.DDD.DDDClass.EquipmentType.CONTROL_CARD)
                 {
                     ReturnItem.PhaseState = true;
-                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.CONTROL_CARD;
+                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.ControlCard;
                 }
                 if (DDD.cardUnitClass.ef_application_identification.cardType == nav.DDD.DDDClass.EquipmentType.WORKSHOP_CARD)
                 {
-                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.WORKSHOP_CARD;
+                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.WorkshopCard;
                 }
             }
             // This block can override the settings above; PhaseState becomes true for every card
@@ -551,13 +549,13 @@ namespace PelnoNex.Service
                     {
                         ReturnItem.Name = DDD.cardUnitClass.ef_identification.companyCardHolderIdentification.companyName.ToString();
                     }
-                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.COMPANY_CARD;
+                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.CompanyCard;
                 }
                 if (DDD.cardUnitClass.ef_application_identification.cardType == nav.DDD.DDDClass.EquipmentType.DRIVER_CARD)
                 {
                     ReturnItem.FirstName = DDD.cardUnitClass.ef_identification.driverCardHolderIdentification.cardHolderName.holderFirstNames.ToString();
                     ReturnItem.Surname = DDD.cardUnitClass.ef_identification.driverCardHolderIdentification.cardHolderName.holderSurname.ToString();
-                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.DRIVER_CARD;
+                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.DriverCard;
                 }
                 if (DDD.cardUnitClass.ef_application_identification.cardType == nav.DDD.DDDClass.EquipmentType.CONTROL_CARD)
                 {
@@ -570,7 +568,7 @@ namespace PelnoNex.Service
                         ReturnItem.FirstName = DDD.cardUnitClass.ef_identification.controlCardHolderIdentification.cardHolderName.holderFirstNames.ToString();
                         ReturnItem.Surname = DDD.cardUnitClass.ef_identification.controlCardHolderIdentification.cardHolderName.holderSurname.ToString();
                     }
-                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.CONTROL_CARD;
+                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.ControlCard;
                 }
                 if (DDD.cardUnitClass.ef_application_identification.cardType == nav.DDD.DDDClass.EquipmentType.WORKSHOP_CARD)
                 {
@@ -584,13 +582,13 @@ namespace PelnoNex.Service
                         ReturnItem.Name = DDD.cardUnitClass.ef_identification.workshopCardHolderIdentification.workshopName.ToString();
                     }
 
-                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.WORKSHOP_CARD;
+                    upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.WorkshopCard;
                 }
             }
             else if ((DDD.vehicleUnitClass != null) && (DDD.vehicleUnitClass.vehicleOverview != null))
             {
                 ReturnItem.PhaseState = true;
-                upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.VEHICLE_UNIT;
+                upf.File.Type = FenveNor.Tacho.Commands.EquipmentType.VehicleUnit;
                 // The vehicle identification number serves as the file number, and the
                 // registration number, when present, as the display name.
                 upf.File.Number = DDD.vehicleUnitClass.vehicleOverview.vehicleIdentificationNumber.ToString();
@@ -984,7 +982,7 @@ namespace PelnoNex.Service
                     if (DDD.cardUnitClass.ef_application_identification.cardType == nav.DDD.DDDClass.EquipmentType.COMPANY_CARD)
                     {
                         ReturnItem.PhaseState = true;
-                        ReturnItem.FileType = FenveNor.Tacho.Commands.EquipmentType.COMPANY_CARD;
+                        ReturnItem.FileType = FenveNor.Tacho.Commands.EquipmentType.CompanyCard;
 
                         if ((DDD.cardUnitClass.ef_identification.companyCardHolderIdentification != null) && (DDD.cardUnitClass.ef_identification.companyCardHolderIdentification.companyAddress != null))
                         {
@@ -1002,7 +1000,7 @@ namespace PelnoNex.Service
                     }
                     if (DDD.cardUnitClass.ef_application_identification.cardType == nav.DDD.DDDClass.EquipmentType.DRIVER_CARD)
                     {
-                        ReturnItem.FileType = FenveNor.Tacho.Commands.EquipmentType.DRIVER_CARD;
+                        ReturnItem.FileType = FenveNor.Tacho.Commands.EquipmentType.DriverCard;
 
                         if ((DDD.cardUnitClass.ef_identification.driverCardHolderIdentification != null) && (DDD.cardUnitClass.ef_identification.driverCardHolderIdentification.cardHolderPreferredLanguage != null) && (!string.IsNullOrWhiteSpace(DDD.cardUnitClass.ef_identification.driverCardHolderIdentification.cardHolderPreferredLanguage.language)))
                         {
@@ -1015,7 +1013,7 @@ namespace PelnoNex.Service
                     if (DDD.cardUnitClass.ef_application_identification.cardType == nav.DDD.DDDClass.EquipmentType.CONTROL_CARD)
                     {
                         ReturnItem.PhaseState = true;
-                        ReturnItem.FileType = FenveNor.Tacho.Commands.EquipmentType.CONTROL_CARD;
+                        ReturnItem.FileType = FenveNor.Tacho.Commands.EquipmentType.ControlCard;
 
                         if ((DDD.cardUnitClass.ef_identification.controlCardHolderIdentification != null) && (DDD.cardUnitClass.ef_identification.controlCardHolderIdentification.controlBodyAddress != null))
                         {
@@ -1037,7 +1035,7 @@ namespace PelnoNex.Service
                     }
                     if (DDD.cardUnitClass.ef_application_identification.cardType == nav.DDD.DDDClass.EquipmentType.WORKSHOP_CARD)
                     {
-                        ReturnItem.FileType = FenveNor.Tacho.Commands.EquipmentType.WORKSHOP_CARD;
+                        ReturnItem.FileType = FenveNor.Tacho.Commands.EquipmentType.WorkshopCard;
 
                         if ((DDD.cardUnitClass.ef_identification.workshopCardHolderIdentification != null) && (DDD.cardUnitClass.ef_identification.workshopCardHolderIdentification.workshopAddress != null))
                         {
@@ -1180,7 +1178,7 @@ namespace PelnoNex.Service
                         }
                     }
 
-                    ReturnItem.FileType = FenveNor.Tacho.Commands.EquipmentType.VEHICLE_UNIT;
+                    ReturnItem.FileType = FenveNor.Tacho.Commands.EquipmentType.VehicleUnit;
 
                     ReturnItem.Number = DDD.vehicleUnitClass.vehicleOverview.vehicleIdentificationNumber.ToString();
                     // The manufacturer name comes from the vehicle identification number.

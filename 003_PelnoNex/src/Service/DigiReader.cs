@@ -165,7 +165,7 @@ namespace PelnoNex.Service
                                                         // DigiDown drive ends up under
                                                         // DataDir\Archiv\VU\123\DigiDown\.
                                                         string DT = "CARD" + Program.DirectorySeparatorChar + uphi.Number;
-                                                        if (uphi.Uplf.File.Type == EquipmentType.VU) { DT = "VU" + Program.DirectorySeparatorChar + uphi.Number; }
+                                                        if (uphi.Uplf.File.Type == EquipmentType.VehicleUnit) { DT = "VU" + Program.DirectorySeparatorChar + uphi.Number; }
                                                         
                                                         
                                                         if (Directory.Exists(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + DT + Program.DirectorySeparatorChar) == false) { Directory.CreateDirectory(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + DT + Program.DirectorySeparatorChar); }

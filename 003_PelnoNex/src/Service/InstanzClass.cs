@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using FenveNor.Tacho.Commands;
 using PelnoNex.Service.Config;
-using PelnoNex.Service.InterCom.InterStructcs;
+using static PelnoNex.Service.InterCom.InterStructcs;
 using PelnoNex.Service.WebSockets;
 using nav.DDD;
 using FenveNor.Tacho.NCommands;
@@ -16,6 +16,16 @@ using LogMessage = PelnoNex.Service.InterCom.InterStructcs.LogMessage;
 using UploadDataEvent = PelnoNex.Service.InterCom.InterStructcs.JsonData.UploadDataEvent;
 using ProfileEvent = PelnoNex.Service.InterCom.InterStructcs.JsonData.ProfileEvent;
 using mivevio.reader.api.Extensions;
+using Assistant = FenveNor.Tacho.NCommands.Assistant;
+using ClientReader = FenveNor.Tacho.NCommands.ClientReader;
+using Event = FenveNor.Tacho.Commands.Event;
+using FileInfo = System.IO.FileInfo;
+using ReaderStateRow = FenveNor.Tacho.NCommands.ReaderStateRow;
+using Vehicle = FenveNor.Tacho.NCommands.Vehicle;
+using ClientReport = FenveNor.Tacho.NCommands.ClientReport;
+using ClientSettings = FenveNor.Tacho.NCommands.ClientSettings;
+using LogMessageLevel = PelnoNex.Service.InterCom.InterStructcs.LogMessageLevel;
+using LogMessageFlags = PelnoNex.Service.InterCom.InterStructcs.LogMessageFlags;
 
 namespace PelnoNex.Service
 {
@@ -318,7 +328,7 @@ namespace PelnoNex.Service
 											if (hi.PhaseState)
 											{
 												isvalid = true;
-												if (hi.Uplf.File.Type != EquipmentType.Unknow)
+												if (hi.Uplf.File.Type != EquipmentType.None)
 												{
 													fileisvalid = true;
 
@@ -482,7 +492,7 @@ namespace PelnoNex.Service
 										if (hi.PhaseState)
 										{
 											isvalid = true;
-											if (hi.Uplf.File.Type != EquipmentType.Unknow)
+											if (hi.Uplf.File.Type != EquipmentType.None)
 											{
 												fileisvalid = true;
 

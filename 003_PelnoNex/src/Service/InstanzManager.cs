@@ -1,4 +1,5 @@
 using System;
+using DDDClass = nav.DDD.DDDClass;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -9,8 +10,8 @@ using PelnoNex;
 using FenveNor.Tacho.Commands;
 using PelnoNex.Service.WebSockets;
 using FenveNor.Tacho.NCommands;
-using PelnoNex.Service.Client;
-using PelnoNex.Service.InterCom.InterStructcs;
+using static PelnoNex.Service.Client;
+using static PelnoNex.Service.InterCom.InterStructcs;
 using FenveNor.Tacho;
 using mivevio.reader.api;
 using mivevio.reader.api.Model;
@@ -19,6 +20,14 @@ using mivevio.reader.api.App.Helpers;
 using System.Windows.Forms;
 using Event = FenveNor.Tacho.Commands.Event;
 using JsonData = PelnoNex.Service.InterCom.InterStructcs.JsonData;
+using Assistant = FenveNor.Tacho.NCommands.Assistant;
+using ClientReader = FenveNor.Tacho.NCommands.ClientReader;
+using ReaderState = mivevio.reader.api.Model.ReaderState;
+using ReaderStateRow = FenveNor.Tacho.NCommands.ReaderStateRow;
+using SmartCardCommand = mivevio.reader.api.Model.SmartCardCommand;
+using Vehicle = FenveNor.Tacho.NCommands.Vehicle;
+using CommandAcknowledgment = FenveNor.Tacho.Commands.CommandAcknowledgment;
+using MultiTransferContainer = PelnoNex.Service.InterCom.InterStructcs.MultiTransferContainer;
 
 namespace PelnoNex.Service
 {
@@ -561,7 +570,7 @@ namespace PelnoNex.Service
             {
                 _ReaderLocalServer = new MivevioReaderLocalServer();
                 _ReaderLocalServer.Host = this;
-                _ReaderLocalServer.OnNotifyEvent += new IBaseClientConnection.NotifyDelegate(Notify);
+                _ReaderLocalServer.OnNotifyEvent += new Connections.IBaseClientConnection.NotifyDelegate(Notify);
                 _ReaderLocalServer.Start();
             }
         }
@@ -581,7 +590,7 @@ namespace PelnoNex.Service
                 {
                     _ReaderTcpServer = new MivevioReaderTcpServer();
                     _ReaderTcpServer.Host = this;
-                    _ReaderTcpServer.OnNotifyEvent += new IBaseClientConnection.NotifyDelegate(Notify);
+                    _ReaderTcpServer.OnNotifyEvent += new Connections.IBaseClientConnection.NotifyDelegate(Notify);
                     _ReaderTcpServer.Start();
                 }
             }
@@ -1465,7 +1474,7 @@ namespace PelnoNex.Service
                     state = Data[profil].SendData(Container);
                 }
             }
-            TransferConainter CommandResponse = new TransferConainter(CommandCode.CommandAcknowledgment, new CommandAcknowledgment() { Command = Container.Command, State = (state ? AcknowledgmentCode.Acknowledge : AcknowledgmentCode.Failed), Message = "" }.GetSendData());
+            TransferConainter CommandResponse = new TransferConainter(CommandCode.CommandAcknowledgment, new CommandAcknowledgment() { Command = Container.Command, State = (state ? AcknowledgmentCode.Ok : AcknowledgmentCode.Error), Message = "" }.GetSendData());
 
             return CommandResponse.GetBytes();
         }

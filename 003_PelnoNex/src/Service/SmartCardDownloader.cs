@@ -11,8 +11,10 @@ using mivevio.reader.api.Model;
 using mivevio.reader.api.Apdu.Commands;
 using mivevio.reader.api.Extensions;
 
-using PelnoNex.Internal;
+using static PelnoNex.Service.Internal;
+using DDDClass = nav.DDD.DDDClass;
 using FenveNor.Tacho.NCommands;
+using SmartCardCommand = mivevio.reader.api.Model.SmartCardCommand;
 
 namespace PelnoNex.Service
 {
@@ -143,7 +145,7 @@ namespace PelnoNex.Service
                 // leaves both type fields at none.
                 mCardType = data.ident.type;
                 CurCType = DDDClass.CardEquipmentType.none;
-                _handler.mReaderState.Type = FenveNor.Tacho.Commands.EquipmentType.none;
+                _handler.mReaderState.Type = FenveNor.Tacho.Commands.EquipmentType.None;
                 if (data.ident.type == 1)
                 {
                     CurCType = DDDClass.CardEquipmentType.DriverCard;

@@ -11,6 +11,11 @@ using nav.DDD.CardUnit;
 using nav.DDD.DDDClass;
 
 using mivevio.reader.api.Model;
+using ClientReader = FenveNor.Tacho.NCommands.ClientReader;
+using ReaderState = mivevio.reader.api.Model.ReaderState;
+using ReaderStateRow = FenveNor.Tacho.NCommands.ReaderStateRow;
+using SmartCardCommand = mivevio.reader.api.Model.SmartCardCommand;
+using EquipmentInfo = FenveNor.Tacho.NCommands.EquipmentInfo;
 
 namespace PelnoNex.Service
 {
@@ -51,7 +56,7 @@ namespace PelnoNex.Service
         /// comp_ident_value_for and a company hash is known, so data taken from another card is not
         /// saved. Any exception is logged and returns false.
         /// </summary>
-        internal bool TrySetCompanyCardIdent(CardIdentificationData ident_value, bool save, bool fireaftersave = true, bool onlysavedata = false)
+        internal bool TrySetCompanyCardIdent(CardIdentificationData ident_value, bool save = false, bool fireaftersave = true, bool onlysavedata = false)
         {
             try
             {
@@ -314,7 +319,7 @@ namespace PelnoNex.Service
             }
         }
 
-        internal void DirectSendSmartCardCommand(SmartCardCommand command, string overwrite_handler)
+        internal void DirectSendSmartCardCommand(SmartCardCommand command, string overwrite_handler = null)
         {
             DirectAddScCommand(command, overwrite_handler);
         }
@@ -571,7 +576,7 @@ namespace PelnoNex.Service
         private void HandleReaderState()
         {
             UpdateReaderState(null, null, 
-                ReaderFinder.GetCurrentReaderState(reader_index)
+                Internal.ReaderFinder.GetCurrentReaderState(reader_index)
                 );
         }
 
@@ -623,7 +628,7 @@ namespace PelnoNex.Service
             g1CardIdent.Reset();
         }
 
-        internal void FinalizeTachoCard(bool resetself)
+        internal void FinalizeTachoCard(bool resetself = false)
         {
             mReaderState.CurrentReading = false;
 
@@ -893,7 +898,7 @@ namespace PelnoNex.Service
             _handler.ReadersOnCardEvent(LinkedProfil, reader_index, IsIn, mCurrentReader, rfidTag, _smcdownloader.CurCType, _smcdownloader.mMiniCardInfo, ReaderState);
         }
 
-        internal void TriggerCardStateEvent(bool IsIn, string rfidTag)
+        internal void TriggerCardStateEvent(bool IsIn, string rfidTag = null)
         {
             OnCardEvent(IsIn, rfidTag);
             OnReaderState();

@@ -101,7 +101,7 @@ namespace PelnoNex.Service
 
 		internal class CardFileDataSet
 		{
-			internal CardFileDataSet(byte[] Data, byte[] Sign)
+			internal CardFileDataSet(byte[] Data, byte[] Sign = null)
 			{
 				this.Sign = Sign;
 				this.Data = Data;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using nav.tis.connector;
-using PelnoNex.Core;
 
 namespace PelnoNex.UI {
 /// <summary>

@@ -7,7 +7,7 @@ namespace PelnoNex.UI
     using System.Windows.Forms;
 
     using global::nav.listv;
-    using PelnoNex.Service.InterCom.InterStructcs.JsonData;
+    using static PelnoNex.Service.InterCom.InterStructcs.JsonData;
 
     /// <summary>
     /// Lists log messages with text filtering. A timer removes entries older than five days once

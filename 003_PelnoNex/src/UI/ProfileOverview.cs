@@ -8,8 +8,7 @@ namespace PelnoNex.UI
 	using System.Windows.Forms;
 	using nav.ui;
 	using nav.listv;
-	using PelnoNex.Service.InterCom.InterStructcs.JsonData;
-	using PelnoNex.Service.InterCom.Vars;
+	using static PelnoNex.Service.InterCom.InterStructcs.JsonData;
 
 	/// <summary>
 	/// User control listing configuration profiles in a virtual FastObjectListView. Add, change and

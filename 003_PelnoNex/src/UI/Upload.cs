@@ -8,7 +8,7 @@ using PelnoNex.Service;
 using System.Linq;
 using System.IO;
 using nav.ui;
-using PelnoNex.Service.InterCom.InterStructcs;
+using static PelnoNex.Service.InterCom.InterStructcs;
 
 namespace PelnoNex.UI
 {

@@ -1,9 +1,8 @@
-using PelnoNex.Service.InterCom.InterStructcs.JsonData;
+using static PelnoNex.Service.InterCom.InterStructcs.JsonData;
 using System;
-using PelnoNex.Properties;
 using FenveNor.Tacho.Commands;
 using PelnoNex;
-using NavDDD.Inventory;
+using ReaderStateEvent = PelnoNex.Service.InterCom.InterStructcs.JsonData.ReaderStateEvent;
 
 namespace PelnoNex.UI
 {

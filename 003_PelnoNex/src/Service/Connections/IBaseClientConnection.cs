@@ -1,4 +1,3 @@
-using nav.listv.Elements;
 using nav.reader.ini;
 using nav.logging;
 
@@ -7,7 +6,6 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Text;
 using mivevio.reader.api;
-using mivevio.reader.api.Model.NonStandard;
 using mivevio.reader.api.Model;
 using Newtonsoft.Json;
 

@@ -1,18 +1,11 @@
-using ClientInternal;
-using NavNetwork;
 using FenveNor.Tacho;
 using FenveNor.Tacho.Commands;
 using FenveNor.Tacho.Container;
 using FenveNor.Tacho.NCommands;
-using PelnoNex.CandleLicense;
 using PelnoNex.Service.Config;
-using PelnoNex.Service.SmartCards.Helper;
-using PelnoNex.Service.SmartCards.NavStuff.Model;
-using PelnoNex.Service.StandardTasks;
-using PelnoNex.Service.StandardTasks.Network.Events;
 using PelnoNex.Service.WebSockets;
 using PelnoNex.UI;
-using PelnoNex.UI.ProfileOverview;
+using static PelnoNex.UI.ProfileOverview;
 using Newtonsoft.Json;
 using mivevio.reader.api.Model;
 using System;
@@ -157,7 +150,7 @@ namespace PelnoNex.Service.InterCom
             {
                 @event = "SmartCardCommand",
                 time = DateTime.UtcNow,
-                data = PusherHelper.GetJsonFromObject(FenveNor.Tacho.NCommands.SmartCardCommand.From(Data, usedefaultTime: true))
+                data = PusherHelper.GetJsonFromObject(FenveNor.Tacho.NCommands.SmartCardCommand.From(Data, FromUnitRequest: true))
             };
             if (this.OnReciveSingelEventDataEvent != null)
             {
@@ -258,7 +251,7 @@ namespace PelnoNex.Service.InterCom
         {
             byte[] array = new byte[0];
             int StartOffset = 0;
-            if (UC.Command == CommandCode.InterCom)
+            if (UC.Command == CommandCode.InterComClient)
             {
                 switch (UC.InterComCommand)
                 {
@@ -426,7 +419,7 @@ namespace PelnoNex.Service.InterCom
                             }
                             break;
                         }
-                    case CommandCode.CommandIdAcknowledgment:
+                    case CommandCode.CommandAcknowledgmentWithId:
                         {
                             if (this.OnReciveCommandIdAcknowledgmentEvent != null)
                             {
@@ -551,7 +544,7 @@ namespace PelnoNex.Service.InterCom
 
         private void HandleCommand(InterStructcs.ClientChatEvent Data, string ConnectionIndex)
         {
-            Internal.LogDebugMessage("Recive [" + ConnectionIndex + "]: " + Data.ToHumanReadableString(withData: false));
+            Internal.LogDebugMessage("Recive [" + ConnectionIndex + "]: " + Data.ToHumanReadableString(PrintData: false));
             switch (Data.State)
             {
                 case InterStructcs.ClientChatState.RequestLogin:

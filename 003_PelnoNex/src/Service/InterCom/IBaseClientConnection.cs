@@ -1,9 +1,7 @@
 using FenveNor;
-using FenveNor.Language;
 using FenveNor.Tacho;
 using FenveNor.Tacho.Commands;
 using FenveNor.Tacho.Container;
-using MIVEVIO.Connect;
 using System;
 using System.Collections.Generic;
 
@@ -63,7 +61,7 @@ namespace PelnoNex.Service.InterCom
 
 
         internal String AuthToken { get; set; }
-        internal virtual void Start(String connectionIndex, String Host, Int32 Port, String PipeName = null, String serverName = ".")
+        internal virtual void Start(String connectionIndex, String Host, Int32 Port = 0, String PipeName = null, String serverName = ".")
         {
             InitValue_Host = Host;
             InitValue_Port = Port;

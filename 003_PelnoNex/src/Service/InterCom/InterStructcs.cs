@@ -1,6 +1,4 @@
 using FenveNor.Tacho.Commands;
-using NavReaderExt;
-using NetLib;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -611,7 +609,7 @@ namespace PelnoNex.Service.InterCom
                     command = Command.ToString() ?? "",
                     message = JsonData.DataHelper.GetSetStringValue(Message)
                 };
-                if (State == AcknowledgmentCode.Okay)
+                if (State == AcknowledgmentCode.Ok)
                 {
                     cs.state = "finish";
                 }
@@ -622,7 +620,7 @@ namespace PelnoNex.Service.InterCom
                     {
                         cs.error = "service";
                     }
-                    if (State == AcknowledgmentCode.NeedRestart)
+                    if (State == AcknowledgmentCode.AuthorizationError)
                     {
                         cs.error = "authorization";
                     }
@@ -645,7 +643,7 @@ namespace PelnoNex.Service.InterCom
 
                     // This condition must match GetSendData, or the reader would consume bytes
                     // belonging to the next message.
-                    if (this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Okay && this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Unknown)
+                    if (this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Ok && this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Unknown)
                     {
                         this.Message = FenveNor.DataConverter.BytesToSString(Data, ref Pointer);
                     }
@@ -660,7 +658,7 @@ namespace PelnoNex.Service.InterCom
             public byte[] GetSendData()
             {
                 byte[] data = new byte[] { (byte)this.State, (byte)this.Command };
-                if (this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Okay && this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Unknown)
+                if (this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Ok && this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Unknown)
                 {
                     data = FenveNor.DataConverter.AppendArrays(data, FenveNor.DataConverter.SStringToBytes(this.Message));
                 }
@@ -687,7 +685,7 @@ namespace PelnoNex.Service.InterCom
                     command = Command.ToString() ?? "",
                     message = JsonData.DataHelper.GetSetStringValue(Message)
                 };
-                if (State == AcknowledgmentCode.Okay)
+                if (State == AcknowledgmentCode.Ok)
                 {
                     cs.state = "finish";
                 }
@@ -698,7 +696,7 @@ namespace PelnoNex.Service.InterCom
                     {
                         cs.error = "service";
                     }
-                    if (State == AcknowledgmentCode.NeedRestart)
+                    if (State == AcknowledgmentCode.AuthorizationError)
                     {
                         cs.error = "authorization";
                     }
@@ -724,7 +722,7 @@ namespace PelnoNex.Service.InterCom
 
                     this.Ref = FenveNor.DataConverter.BytesToSString(Data, ref Pointer);
 
-                    if (this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Okay && this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Unknown)
+                    if (this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Ok && this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Unknown)
                     {
                         this.Message = FenveNor.DataConverter.BytesToSString(Data, ref Pointer);
                     }
@@ -733,13 +731,13 @@ namespace PelnoNex.Service.InterCom
 
             public string ToHumanReadableString()
             {
-                return "[CommandRefAcknowledgment] State: " + this.State.ToString() + ", Command: " + this.Command.ToString() + ", Ref: " + this.Ref + (this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Okay && this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Unknown ? ", Message: [" + this.Message + "]" : "");
+                return "[CommandRefAcknowledgment] State: " + this.State.ToString() + ", Command: " + this.Command.ToString() + ", Ref: " + this.Ref + (this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Ok && this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Unknown ? ", Message: [" + this.Message + "]" : "");
             }
 
             public byte[] GetSendData()
             {
                 byte[] data = FenveNor.DataConverter.AppendArrays(new byte[] { (byte)this.State, (byte)this.Command }, FenveNor.DataConverter.SStringToBytes(this.Ref));
-                if (this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Okay && this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Unknown)
+                if (this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Ok && this.State != FenveNor.Tacho.Commands.AcknowledgmentCode.Unknown)
                 {
                     data = FenveNor.DataConverter.AppendArrays(data, FenveNor.DataConverter.SStringToBytes(this.Message));
                 }

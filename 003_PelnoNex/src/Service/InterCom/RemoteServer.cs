@@ -75,9 +75,9 @@ namespace PelnoNex.Service.InterCom
 
 
             if (!string.IsNullOrWhiteSpace(Internal.CfgMan.GenCfg.rem_listen_ip) && Internal.CfgMan.GenCfg.rem_listen_ip != "*")
-                server = new WebSocketServer(System.Net.IPAddress.Parse(Internal.CfgMan.GenCfg.rem_listen_ip), port, false, false);
+                server = new WebSocketServer(System.Net.IPAddress.Parse(Internal.CfgMan.GenCfg.rem_listen_ip), port, false);
             else
-                server = new WebSocketServer(port, false, false);
+                server = new WebSocketServer(port, false);
             if (Internal.DebugRun)
             {
                 server.Log.Level = WebSocketSharp.LogLevel.Error;

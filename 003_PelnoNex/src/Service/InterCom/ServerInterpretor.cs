@@ -16,7 +16,7 @@ namespace PelnoNex.Service.InterCom
             int offset = 0;
             switch (UC.Command)
             {
-                case FenveNor.Tacho.CommandCode.InterCom:
+                case FenveNor.Tacho.CommandCode.InterComClient:
                     switch (UC.InterComCommand)
                     {
                         case InterComCommandCode.MultiTransferContainer:

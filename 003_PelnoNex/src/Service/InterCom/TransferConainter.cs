@@ -14,7 +14,7 @@ namespace PelnoNex.Service.InterCom
 
         public TransferConainter()
         {
-            Command = CommandCode.DA;
+            Command = CommandCode.None;
             InterComCommand = InterComCommandCode.None;
             Data = new byte[0];
         }
@@ -30,7 +30,7 @@ namespace PelnoNex.Service.InterCom
         }
         public TransferConainter(InterComCommandCode InterComCommand, byte[] Data)
         {
-            Command = CommandCode.InterCom;
+            Command = CommandCode.InterComClient;
             this.InterComCommand = InterComCommand;
             if (Data != null)
                 this.Data = Data;
@@ -44,7 +44,7 @@ namespace PelnoNex.Service.InterCom
             Data = new byte[size];
             if (size > 0)
             { 
-                if (Command == CommandCode.InterCom)
+                if (Command == CommandCode.InterComClient)
                 {
                     InterComCommand = (InterComCommandCode)RecivedData[5];
                     if (size > 1)
@@ -57,7 +57,7 @@ namespace PelnoNex.Service.InterCom
 
         public TransferConainter(byte[] RecivedData, ref int Pointer)
         {
-            Command = CommandCode.DA;
+            Command = CommandCode.None;
             InterComCommand = InterComCommandCode.None;
             Data = new byte[0];
             if (RecivedData.Length >= Pointer + 1)
@@ -68,7 +68,7 @@ namespace PelnoNex.Service.InterCom
                 Data = new byte[size];
                 if (size > 0)
                 {
-                    if (Command == CommandCode.InterCom)
+                    if (Command == CommandCode.InterComClient)
                     {
                         InterComCommand = (InterComCommandCode)RecivedData[Pointer];
                         Pointer += 1;
@@ -91,7 +91,7 @@ namespace PelnoNex.Service.InterCom
         {
             this.Command = Command;
             Data = new byte[0];
-            if (this.Command == CommandCode.InterCom)
+            if (this.Command == CommandCode.InterComClient)
             {
                 InterComCommand = (InterComCommandCode)RecivedData[0];
                 if(RecivedData.Length > 1)
@@ -107,7 +107,7 @@ namespace PelnoNex.Service.InterCom
         {
             List<byte> l = new List<byte>();
             l.AddRange(DataConverter.setbytes_1((byte)Command));
-            if(Command == CommandCode.InterCom)
+            if(Command == CommandCode.InterComClient)
             {
                 l.AddRange(DataConverter.UIntToBytes((uint)Data.Length+1));
                 l.AddRange(DataConverter.setbytes_1((byte)InterComCommand));
@@ -123,7 +123,7 @@ namespace PelnoNex.Service.InterCom
         public string ToMinHumanReadableString(bool OutData = false)
         {
             string ret = "Command: [" + Command.ToString() + "]";
-            if(Command == CommandCode.InterCom)
+            if(Command == CommandCode.InterComClient)
             { 
                 ret += ", InterComCommand: [" + InterComCommand.ToString() + "]";
             }

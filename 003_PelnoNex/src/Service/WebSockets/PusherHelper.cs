@@ -2,7 +2,6 @@ using FenveNor.Tacho.Commands;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NGettext;
-using MIVEVIOUtils;
 using System;
 
 namespace PelnoNex.Service.WebSockets
@@ -11,11 +10,11 @@ namespace PelnoNex.Service.WebSockets
     {
         public static T Deserialize<T>(String Content)
         {
-            return JsonConvert.DeserializeObject<T>(Content, Worker.Internal.MinimizedJsonSettings);
+            return JsonConvert.DeserializeObject<T>(Content, Internal.MinimizedJsonSettings);
         }
         public static Object Deserialize(String Content)
         {
-            return JsonConvert.DeserializeObject(Content, Worker.Internal.MinimizedJsonSettings);
+            return JsonConvert.DeserializeObject(Content, Internal.MinimizedJsonSettings);
         }
 
         /// <summary>
@@ -24,7 +23,7 @@ namespace PelnoNex.Service.WebSockets
         /// </summary>
         public static String GetJsonFromObject(Object data)
         {
-            return JsonConvert.SerializeObject(data, Worker.Internal.RealMinimizedJsonSettings);
+            return JsonConvert.SerializeObject(data, Internal.RealMinimizedJsonSettings);
         }
     }
 }

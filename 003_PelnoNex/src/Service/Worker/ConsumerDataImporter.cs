@@ -1,4 +1,3 @@
-using PelnoNex.IPC;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,5 @@
 using System;
+using NCommands = FenveNor.Tacho.NCommands;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -12,13 +13,12 @@ using nav.reader.ini;
 using nav.DDD;
 using nav.zipi;
 using nav.namedpipes;
-using nav.listv.Elements;
 
 using FenveNor.Tacho;
 using FenveNor.Tacho.Commands;
-using FenveNor.Tacho.XML;
-using PelnoNex.Service.InterCom.InterStructcs.JsonData;
+using static PelnoNex.Service.InterCom.InterStructcs.JsonData;
 using PelnoNex.Service.WebSockets;
+using DataHelper = FenveNor.Tacho.DataHelper;
 
 
 namespace PelnoNex.Service.Worker
