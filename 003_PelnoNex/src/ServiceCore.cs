@@ -562,9 +562,12 @@ namespace PelnoNex
 		{
 			string Org = p;
 			bool suc = false;
+			// No folder set means none: "" must not become the root folder.
+			if (string.IsNullOrWhiteSpace(p)) return false;
 			try
 			{
 				if (p.EndsWith(Program.DirectorySeparatorChar) == false) p += Program.DirectorySeparatorChar;
+				Directory.CreateDirectory(p);
 				File.WriteAllText(p + "test.file", "testcontext");
 				File.Delete(p + "test.file");
 				suc = true;

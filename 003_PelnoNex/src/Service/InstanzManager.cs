@@ -584,7 +584,7 @@ namespace PelnoNex.Service
         }
         void RunTcpReadersServer()
         {
-            if (Internal.CfgMan.GenCfg.remreaders || Internal.SConfigurator.remoteserverport > 0)
+            if (Internal.CfgMan.GenCfg.remreaders || Internal.SConfigurator.readerremoteserverport > 0)
             {
                 if (_ReaderTcpServer == null && !Internal.SConfigurator.disablereaderremoteserver)
                 {
