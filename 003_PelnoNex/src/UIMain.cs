@@ -2493,7 +2493,7 @@ namespace PelnoNex {
             // 
             // imageListSmall
             // 
-            this.imageListSmall.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListSmall.ImageStream")));
+            UI.ListHelper.LoadImages(this.imageListSmall, "glob_imglist_small", 16);
             this.imageListSmall.TransparentColor = System.Drawing.Color.Transparent;
             this.imageListSmall.Images.SetKeyName(0, "add_delete_16.png");
             this.imageListSmall.Images.SetKeyName(1, "check_16.png");
@@ -2524,7 +2524,7 @@ namespace PelnoNex {
             // 
             // imageListLarge
             // 
-            this.imageListLarge.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListLarge.ImageStream")));
+            UI.ListHelper.LoadImages(this.imageListLarge, "glob_imglist_large", 32);
             this.imageListLarge.TransparentColor = System.Drawing.Color.Transparent;
             this.imageListLarge.Images.SetKeyName(0, "add_delete_32.png");
             this.imageListLarge.Images.SetKeyName(1, "check_32.png");

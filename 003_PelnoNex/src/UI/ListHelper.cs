@@ -17,13 +17,13 @@ namespace PelnoNex.UI
         /// </summary>
         internal static void Init()
         {
-            glob_imglist_small.ImageStream = global::PelnoNex.res.glob_imglist_small;
+            LoadImages(glob_imglist_small, "glob_imglist_small", 16);
             glob_imglist_small.TransparentColor = Color.Transparent;
             // Naming after the stream is loaded matters: setting ImageStream replaces the image
             // collection and would drop earlier key names.
             AppliImageNames(glob_imglist_small);
 
-            glob_imglist_large.ImageStream = global::PelnoNex.res.glob_imglist_large;
+            LoadImages(glob_imglist_large, "glob_imglist_large", 32);
             glob_imglist_large.TransparentColor = Color.Transparent;
             AppliImageNames(glob_imglist_large);
 
@@ -33,6 +33,19 @@ namespace PelnoNex.UI
             FilterMenuBuilder.CLEAR_ALL_FILTERS_LABEL = T._("Alle Suchfilter löschen");
             FilterMenuBuilder.FILTERING_LABEL = T._("Filterung");
             FilterMenuBuilder.SELECT_ALL_LABEL = T._("Alle auswählen");
+        }
+
+        /// <summary>
+        /// The resources hold the images of a list one by one (name_0, name_1, ...), since Mono
+        /// cannot write the ImageListStreamer of a whole list.
+        /// </summary>
+        internal static void LoadImages(ImageList ilist, string name, int size)
+        {
+            ilist.ColorDepth = ColorDepth.Depth32Bit;
+            ilist.ImageSize = new Size(size, size);
+            Image image;
+            for (int i = 0; (image = global::PelnoNex.res.ResourceManager.GetObject(name + "_" + i) as Image) != null; i++)
+                ilist.Images.Add(image);
         }
 
         /// <summary>

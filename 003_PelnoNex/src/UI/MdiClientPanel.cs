@@ -16,10 +16,10 @@ namespace PelnoNex.UI {
 			get {
 				if (mdiForm == null) {
 					mdiForm = new Form();
-					// Form keeps its MDI client in the private field "ctlClient"; setting it by
-					// reflection makes this hidden form use the panel's MdiClient, so children
-					// given this form as MdiParent appear inside the panel.
-					typeof(Form).GetField("ctlClient", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(mdiForm, ctlClient);
+					// Form keeps its MDI client in a private field ("ctlClient" in .NET, "mdi_container"
+					// in Mono); setting it by reflection makes this hidden form use the panel's
+					// MdiClient, so children given this form as MdiParent appear inside the panel.
+					(typeof(Form).GetField("ctlClient", BindingFlags.Instance | BindingFlags.NonPublic) ?? typeof(Form).GetField("mdi_container", BindingFlags.Instance | BindingFlags.NonPublic)).SetValue(mdiForm, ctlClient);
 				}
 				return mdiForm;
 			}
