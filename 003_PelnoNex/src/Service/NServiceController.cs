@@ -33,13 +33,21 @@ namespace PelnoNex.Service
         private bool TryGetService(string pServiceName, string computerName, out ServiceController pService)
         {
             // Matches on the exact ServiceName with a case-sensitive comparison. A null or empty
-            // computer name searches the local machine.
-            pService =
-                (
-                    string.IsNullOrEmpty(computerName)
-                        ? ServiceController.GetServices()
-                        : ServiceController.GetServices(computerName)
-                ).FirstOrDefault(serviceController => serviceController.ServiceName == pServiceName);
+            // computer name searches the local machine. Where there is no service manager (Mono
+            // does not implement GetServices), no service is found.
+            try
+            {
+                pService =
+                    (
+                        string.IsNullOrEmpty(computerName)
+                            ? ServiceController.GetServices()
+                            : ServiceController.GetServices(computerName)
+                    ).FirstOrDefault(serviceController => serviceController.ServiceName == pServiceName);
+            }
+            catch (NotImplementedException)
+            {
+                pService = null;
+            }
 
             return pService != null;
         }
