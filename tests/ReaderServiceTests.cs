@@ -1,3 +1,4 @@
+extern alias reader;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -11,7 +12,7 @@ using mivevio.reader.api;
 using mivevio.reader.api.App;
 using mivevio.reader.api.Data;
 using mivevio.reader.api.Model;
-using mivevio.reader.pcsc;
+using reader::mivevio.reader.pcsc;
 using nav.namedpipes.wrapper;
 using syrotor.smartcard.api.Smartcard;
 using syrotor.smartcard.api.Smartcard.Monitoring;
@@ -194,7 +195,7 @@ namespace Tests
         {
             StandIn.Reader("FileReader", true);
             var recorder = new Recorder();
-            var info = new ScReaderInfo("i-FileReader", "i", new PelnoNex.Service.InterCom.ExtReaderList { name = "FileReader" }, recorder);
+            var info = new ScReaderInfo("i-FileReader", "i", new reader::PelnoNex.Service.InterCom.ExtReaderList { name = "FileReader" }, recorder);
             info.UpdateState(new StatusChangeEventArgs("FileReader", SCRState.Unknown, SCRState.Present, new byte[] { 0x3B }));
             Assert.Equal("cardidle", info.readerState.cardstate);
 
@@ -249,7 +250,7 @@ namespace Tests
             server.ClientConnected += c => peer = c;
             server.ClientMessage += (c, m) => { lock (received) received.AddRange(m); };
             server.Start();
-            var client = new mivevio.reader.pcsc.Connections.MivevioLocalClient { Host = new SyrotorServiceCore(), NamedPipe = true };
+            var client = new reader::mivevio.reader.pcsc.Connections.MivevioLocalClient { Host = new SyrotorServiceCore(), NamedPipe = true };
             try
             {
                 client.Start("local");
