@@ -746,11 +746,13 @@ namespace PelnoNex.Service
 
 			if (!string.IsNullOrWhiteSpace(this.cfg.login_mno))
 			{
-				if (!Directory.Exists(Internal.DataDir + "Import" + Program.DirectorySeparatorChar + this.cfg.login_mno +
+				// The importer watches the folder of the mandant's number, as ConsumerDataImporter
+				// reads it.
+				if (!Directory.Exists(Internal.DataDir + "Import" + Program.DirectorySeparatorChar + Internal.TryGetNumber(this.cfg.login_mno) +
 				                      Program.DirectorySeparatorChar))
 				{
 					Directory.CreateDirectory(Internal.DataDir + "Import" + Program.DirectorySeparatorChar +
-					                          this.cfg.login_mno +
+					                          Internal.TryGetNumber(this.cfg.login_mno) +
 					                          Program.DirectorySeparatorChar);
 				}
 			}
