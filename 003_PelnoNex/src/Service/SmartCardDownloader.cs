@@ -579,8 +579,9 @@ namespace PelnoNex.Service
                     SmartCardCommand cmdetz = _handler.BuildBaseCommand("getfile", "getcarddata");
                     cmdetz.secondreference = "ddr1";
                     cmdetz.request = new byte[] { 0x05, 0x01 };
-                    // Reads only the first byte of 0x0501, which is taken below as the card type.
-                    cmdetz.extra_request_data = new byte[] { 0x01 };
+                    // Reads 0x0501 from offset 0 (the reader service takes the first byte of
+                    // extra_request_data as the offset); its first byte is the card type.
+                    cmdetz.extra_request_data = new byte[] { 0x00 };
                     return cmdetz;
                 }
                 else
