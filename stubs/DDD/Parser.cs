@@ -75,7 +75,9 @@ namespace nav.DDD.Parser
             if (get(0xC100) != null) card.ef_card_certificate = new EF_Card_Certificate(get(0xC100));
             if (get(0xC108) != null) card.ef_ca_certificate = new EF_CA_Certificate(get(0xC108));
             if (get(0x0520) != null) card.ef_identification = new EF_Identification(get(0x0520), app.cardType);
-            if (get(0x050E) != null) card.ef_card_download = new EF_Card_Download(get(0x050E), app.cardType);
+            // The download file is 050E on driver cards and 0509 on workshop cards.
+            var download = get(0x050E) ?? get(0x0509);
+            if (download != null) card.ef_card_download = new EF_Card_Download(download, app.cardType);
             if (get(0x050A) != null) card.ef_calibration = new EF_Calibration(get(0x050A), app.noOfCalibrationRecords, gen);
             if (get(0x0507) != null) card.ef_current_usage = new EF_Current_Usage(get(0x0507));
             if (get(0x0521) != null) card.ef_driving_licence_info = new EF_Driving_Licence_Info(get(0x0521));

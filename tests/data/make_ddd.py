@@ -1,7 +1,8 @@
 #!/usr/bin/env python3
 # Writes the hand-built test downloads to the tachograph data dictionary (Annex 1B):
 # driver_card_g1.ddd (a first-generation driver card, also the card image of the PC/SC stand-in),
-# workshop_card_g2.ddd (a second-generation workshop card) and vehicle_unit_g1.ddd.
+# company_card_g1.ddd, workshop_card_g2.ddd (a second-generation workshop card) and
+# vehicle_unit_g1.ddd.
 import struct, calendar, os
 here = os.path.dirname(os.path.abspath(__file__))
 def t(y, m, d, hh=0, mm=0): return struct.pack('>I', calendar.timegm((y, m, d, hh, mm, 0)))
@@ -17,6 +18,8 @@ def card(kind, gen):
     size = 200
     if kind == 1:
         number, holder = 'DF00001234567801', name('Mustermann') + name('Max') + b'\x19\x80\x05\x17' + b'de'
+    elif kind == 4:
+        number, holder = 'D000001234567001', name('Spedition Muster') + name('Am Hafen 2') + b'de'
     else:
         number, holder = 'DW00000000042001', name('Werkstatt Nord') + name('Hafenstr. 1, Kiel') + name('Schmidt') + name('Anna') + b'de'
     ident = b'\x0D' + ia5(number, 16) + name('KBA Flensburg') + t(2023, 1, 10) + t(2023, 1, 15) + t(2028, 1, 14) + holder
@@ -28,11 +31,16 @@ def card(kind, gen):
     newest = (start + len(d1)) % size
     ring[newest:newest + len(d2)] = d2
     activity = struct.pack('>HH', start, newest) + bytes(ring)
+    if kind == 4:
+        app = bytes([kind, 0, 2]) + struct.pack('>H', 230)
+        out = blk(0x0002, 0, icc) + blk(0x0005, 0, b'\x99\x88\x77\x66\x55\x44\x33\x22') + blk(0xC100, 0, bytes(194)) + blk(0xC108, 0, bytes(194))
+        for fid, data in [(0x0501, app), (0x0520, ident), (0x050C, bytes(50))]: out += blk(fid, 0, data) + blk(fid, 1, sig(fid))
+        return out
     if gen == 1:
         app = bytes([kind, 0, 2, 12, 6]) + struct.pack('>HHB', size, 84, 112) + (bytes([88]) if kind == 2 else b'')
     else:
         app = bytes([kind, 1, 0, 12, 6]) + struct.pack('>HHH', size, 84, 112) + (bytes([88]) if kind == 2 else b'') + struct.pack('>HHH', 24, 56, 10)
-    signed = [(0x0501, app), (0x0520, ident), (0x050E, t(2024, 3, 1) if kind == 1 else b'\x00\x03'),
+    signed = [(0x0501, app), (0x0520, ident), (0x050E, t(2024, 3, 1)) if kind == 1 else (0x0509, b'\x00\x03'),
               (0x0521, name('KBA') + b'\x0D' + ia5('B072RRE2I55', 16)), (0x0502, bytes(24)), (0x0503, bytes(12)),
               (0x0504, activity), (0x0505, bytes(31)), (0x0506, bytes(11)), (0x0507, bytes(19)), (0x0508, bytes(46)),
               (0x0522, bytes(10))]
@@ -64,5 +72,5 @@ def vu():
     return (b'\x76\x01' + cert + cert + overview + sig(1) + b'\x76\x02' + activities + sig(2)
             + b'\x76\x05' + technical + sig(5))
 
-for fname, data in [('driver_card_g1.ddd', card(1, 1)), ('workshop_card_g2.ddd', card(2, 2)), ('vehicle_unit_g1.ddd', vu())]:
+for fname, data in [('driver_card_g1.ddd', card(1, 1)), ('company_card_g1.ddd', card(4, 1)), ('workshop_card_g2.ddd', card(2, 2)), ('vehicle_unit_g1.ddd', vu())]:
     open(os.path.join(here, fname), 'wb').write(data)

@@ -1295,9 +1295,9 @@ namespace PelnoNex.Service
                             FS.Close();
 
                             DateTime dto = DateTime.Now;
-                            // This is a whole number of seconds from 1970-01-01 to the local clock
-                            // time. It is later written to the card big-endian, for example
-                            // 1577836800 becomes 5E 0B E1 00.
+                            // This is a whole number of seconds from 1970-01-01 UTC to now. It is
+                            // later written to the card big-endian, for example 1577836800
+                            // becomes 5E 0B E1 00.
                             int si = Convert.ToInt32(Date2Timestamp(dto));
 
                             string fname = this.build_DriverCardFilename(this.mMiniCardInfo.FirstName, this.mMiniCardInfo.Surname, this.mMiniCardInfo.Number, dto);
@@ -1381,7 +1381,7 @@ namespace PelnoNex.Service
                     }
                     if (mCardType == (short)DDDClass.CardEquipmentType.WorkshopCard)
                     {
-                        if (mFileData.CheckWorkshopFile())
+                        if (mFileData.CheckWorkshopFile(CardUnit.ef_application_identification.cardGeneration))
                         {
                             
                             MemoryStream FS = new MemoryStream();
@@ -1487,13 +1487,13 @@ namespace PelnoNex.Service
         }
 
         /// <summary>
-        /// Counts ticks from 1970-01-01 without converting time zones, so a local time gives a
-        /// local-based count. Convert.ToInt32 throws once the count passes Int32.MaxValue.
+        /// Seconds since 1970-01-01 UTC, as tachograph times are counted; a local time is
+        /// converted first. Convert.ToInt32 throws once the count passes Int32.MaxValue.
         /// </summary>
-        private int Date2Timestamp(DateTime date2)
+        internal static int Date2Timestamp(DateTime date2)
         {
             DateTime origin = new DateTime(1970, 1, 1);
-            TimeSpan diff = new TimeSpan(date2.Ticks - origin.Ticks);
+            TimeSpan diff = new TimeSpan(date2.ToUniversalTime().Ticks - origin.Ticks);
             return Convert.ToInt32(diff.TotalSeconds);
         }
 
@@ -1509,8 +1509,12 @@ namespace PelnoNex.Service
             mFileData.ef_icc.BuildFile("0002");
             mFileData.ef_ic.BuildFile("0005");
             mFileData.ef_application_identification.BuildFile("0501");
-            mFileData.ef_card_certificate.BuildFile("C100");
-            mFileData.ef_ca_certificate.BuildFile("C108");
+            // The second generation has the certificates C100, C101, C108 and C109.
+            var certificates = CardUnit.ef_application_identification.cardGeneration == 2
+                ? new[] { mFileData.ef_cardma_certificate, mFileData.ef_cardsign_certificate, mFileData.ef_ca_certificate, mFileData.ef_link_certificate }
+                : new[] { mFileData.ef_card_certificate, mFileData.ef_ca_certificate };
+            var certificateIds = certificates.Length == 4 ? new[] { "C100", "C101", "C108", "C109" } : new[] { "C100", "C108" };
+            for (int i = 0; i < certificates.Length; i++) certificates[i].BuildFile(certificateIds[i]);
             mFileData.ef_identification.BuildFile("0520");
             mFileData.ef_card_download.BuildFile("0509");
             mFileData.ef_calibration.BuildFile("050A");
@@ -1538,8 +1542,7 @@ namespace PelnoNex.Service
             mFileData.ef_control_activity_data.WriteTo(FS);
             mFileData.ef_specific_conditions.WriteTo(FS);
 
-            mFileData.ef_card_certificate.WriteTo(FS);
-            mFileData.ef_ca_certificate.WriteTo(FS);
+            foreach (var certificate in certificates) certificate.WriteTo(FS);
 
         }
 

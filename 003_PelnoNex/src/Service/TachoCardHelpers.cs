@@ -38,7 +38,7 @@ namespace PelnoNex.Service
 			/// Certificates are checked for content only, since they carry no separate signature;
 			/// every other listed file needs both non-empty content and a non-empty signature.
 			/// </summary>
-			public bool CheckWorkshopFile() => ef_card_certificate.CheckData() &&
+			public bool CheckWorkshopFile(int Gen) => (Gen == 2 ? ef_cardma_certificate.CheckData() && ef_cardsign_certificate.CheckData() && ef_link_certificate.CheckData() : ef_card_certificate.CheckData()) &&
 				ef_ca_certificate.CheckData() &&
 				ef_application_identification.CheckData() &&
 				ef_application_identification.CheckSign() &&
