@@ -144,7 +144,7 @@ namespace PelnoNex.Service
             {
                 if (e.Error != null)
                 {
-                    if (OnStateChange != null) { OnStateChange(2, true, true, true, "Senden fehlgeschlagen: " + e.Error.Message); }
+                    if (OnStateChange != null) { OnStateChange(2, false, true, false, "Senden fehlgeschlagen: " + e.Error.Message); }
                 }
                 else
                 {

@@ -41,7 +41,8 @@ namespace PelnoNex.Service.InterCom
         {
             Command = (CommandCode)RecivedData[0];
             uint size = DataConverter.getbytes_Uint(RecivedData, 1);
-            Data = new byte[size];
+            // An InterCom frame's length counts its sub-code byte too.
+            Data = new byte[Command == CommandCode.InterComClient && size > 0 ? size - 1 : size];
             if (size > 0)
             { 
                 if (Command == CommandCode.InterComClient)
@@ -65,7 +66,7 @@ namespace PelnoNex.Service.InterCom
                 Command = (CommandCode)RecivedData[Pointer];
                 Pointer += 1;
                 uint size = DataConverter.BytesToUInt(RecivedData, ref Pointer);
-                Data = new byte[size];
+                Data = new byte[Command == CommandCode.InterComClient && size > 0 ? size - 1 : size];
                 if (size > 0)
                 {
                     if (Command == CommandCode.InterComClient)
