@@ -23,6 +23,43 @@ namespace Tests
         }
 
         [Fact]
+        public void BinaryReaderListReachesTheReaderListHandler()
+        {
+            var list = new InterStructcs.ReaderFindereEvent { Code = InterStructcs.ReaderFindereEventCode.FinderCompleted, AvReader = new System.Collections.Generic.List<ExtReaderList> { new ExtReaderList { name = "R1", virtual_index = "v1", Verified = true } } };
+            FenveNor.Tacho.Commands.Event received = null;
+            var client = new ClientInterpretor();
+            client.OnReciveSingelEventDataEvent += (e, connection) => received = e;
+            client.processCommand(new TransferConainter(InterComCommandCode.ReaderFindereEvent, list.GetSendData()), "c1");
+            Assert.Equal("ReaderFindereEvent", received.@event);
+            Assert.Contains("\"R1\"", received.data);
+        }
+
+        [Fact]
+        public void BackendConnectionGoesThroughTheProxy()
+        {
+            var proxy = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            proxy.Start();
+            Internal.ProxySetter.UseProxy = true;
+            Internal.ProxySetter.ProxyUrl = "http://127.0.0.1:" + ((System.Net.IPEndPoint)proxy.LocalEndpoint).Port;
+            try
+            {
+                var client = new Client();
+                client.SetBaseAdress("ws://backend.invalid:1/mivevio/");
+                client.SetupConnection();
+                client.Open();
+                var accept = proxy.AcceptTcpClientAsync();
+                Assert.True(accept.Wait(10000));
+                var request = new System.IO.StreamReader(accept.Result.GetStream()).ReadLine();
+                Assert.StartsWith("CONNECT backend.invalid:1", request);
+            }
+            finally
+            {
+                Internal.ProxySetter.UseProxy = false;
+                proxy.Stop();
+            }
+        }
+
+        [Fact]
         public void FailedSmtpTestIsReportedAsFailed()
         {
             var test = new EmailTest { Host = "127.0.0.1", Port = ServiceProcess.FreePort(), Sender = "a@example.org", Replicants = "b@example.org", User = "u", Pass = "p" };

@@ -214,6 +214,9 @@ namespace PelnoNex.Service
                 }
             }
             connection = new WebSocket(BaseAdress);
+            // The websocket reads no system proxy: the one the settings name is handed to it.
+            if (Internal.ProxySetter.UseProxy && !string.IsNullOrWhiteSpace(Internal.ProxySetter.ProxyUrl))
+                connection.SetProxy(Internal.ProxySetter.ProxyUrl, Internal.ProxySetter.ProxyUser, Internal.ProxySetter.ProxyPassword);
 
             // With this set, pings reach OnMessage, so they refresh _lastping for the 5-minute
             // timeout in CompChanges.

@@ -673,7 +673,7 @@ namespace PelnoNex.Service.InterCom
         {
             FenveNor.Tacho.Commands.Event @event = new FenveNor.Tacho.Commands.Event
             {
-                @event = "FileReaderStateEvent",
+                @event = "ReaderFindereEvent",
                 time = DateTime.UtcNow,
                 data = PusherHelper.GetJsonFromObject(readerFindereEvent.ToNewInter())
             };
