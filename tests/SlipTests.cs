@@ -72,3 +72,40 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    using System.Collections.Generic;
+    using System.Reflection;
+    using System.Windows.Forms;
+    using PelnoNex;
+    using PelnoNex.Service.Config;
+
+    public class SettingsFormTests
+    {
+        static T Field<T>(object form, string name) { return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form); }
+
+        [Fact]
+        public void SettingsOfANetworkConnectionLoadAndCanBeSaved()
+        {
+            ClientInternal.ClientInterpretor = new ClientInterpretor();
+            ClientInternal.ClientReaderFinder = new ReaderFinder();
+            var config = Internal.CfgMan.GetDefaultGenConfig();
+            config.set_date = DateTime.Now;
+            config.set_u = "max";
+            config.t2wafac = 1;
+            ClientInternal.ClientInterpretor.LastConfig["c1"] = new ConfigManagerData { GenCfg = config };
+            using (var form = new BasicConfigurationForm("c1"))
+            {
+                form.Show();
+                Assert.Equal(1, Field<ComboBox>(form, "cb_afterfileac").SelectedIndex);
+                var lastEdit = Field<Label>(form, "l_lastedit").Text;
+                Assert.True(lastEdit.StartsWith("Zuletzt bearbeitet von max am "), lastEdit);
+                Assert.DoesNotContain("{", lastEdit);
+                var states = Field<Dictionary<Control, bool>>(form, "ControlToState");
+                var datadir = Field<TextBox>(form, "t_datadir");
+                Assert.False(states.ContainsKey(datadir) && !states[datadir], "the disabled data folder field blocks saving");
+            }
+        }
+    }
+}

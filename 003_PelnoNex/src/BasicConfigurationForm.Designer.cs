@@ -239,7 +239,8 @@ namespace PelnoNex
             // 
             this.cb_afterfileac.FormattingEnabled = true;
             this.cb_afterfileac.Items.AddRange(new object[] {
-            "löschen"});
+            "löschen",
+            "archivieren"});
             this.cb_afterfileac.Location = new System.Drawing.Point(309, 141);
             this.cb_afterfileac.Name = "cb_afterfileac";
             this.cb_afterfileac.Size = new System.Drawing.Size(267, 24);

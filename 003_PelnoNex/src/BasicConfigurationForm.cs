@@ -764,10 +764,11 @@ namespace PelnoNex
             l_curuser.Text = Environment.UserName;
             l_curmachine.Text = System.Environment.MachineName;
 
-            // Datenverzeichnis
+            // Datenverzeichnis: only a local service's folder can be set here, so only that one
+            // warns while empty.
             if (string.IsNullOrWhiteSpace(appSettings.datadir))
             {
-                SetWarning(t_datadir);
+                if (ConnectionIndex == "LOCAL") SetWarning(t_datadir);
             }
             else
             {
@@ -779,8 +780,7 @@ namespace PelnoNex
             // The instance option "anyreader" forces the box on; "anyreaderbyini" locks it.
             cb_useanyreader.Checked = appSettings.use_any_reader || inst_otions.Contains("anyreader");
             cb_useanyreader.Enabled = !inst_otions.Contains("anyreaderbyini");
-            // t2wafac must be a valid index into cb_afterfileac.Items, which the designer fills
-            // with a single entry.
+            // t2wafac indexes cb_afterfileac.Items: 0 delete, 1 archive.
             cb_afterfileac.SelectedItem = cb_afterfileac.Items[appSettings.t2wafac];
             cb_afterfileac.SelectedIndex = appSettings.t2wafac;
 
@@ -878,6 +878,8 @@ namespace PelnoNex
                 lastedit1 = lastedit1.Replace("{set_v}", lastedit5.Replace("{value}", appSettings.set_v));
             }
 
+            // Values that are not there leave no placeholder behind.
+            lastedit1 = lastedit1.Replace("{set_u}", "").Replace("{set_m}", "").Replace("{set_date}", "").Replace("{set_v}", "");
             if (set_lock) l_lastedit.Text = lastedit1;
 
             UpdateCfgWarnungs();

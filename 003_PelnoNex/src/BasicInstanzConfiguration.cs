@@ -410,6 +410,8 @@ namespace PelnoNex
                 val = val.Replace("{set_v}", i4.Replace("{value}", appSettings.set_v));
             }
 
+            // Values that are not there leave no placeholder behind.
+            val = val.Replace("{set_u}", "").Replace("{set_m}", "").Replace("{set_date}", "").Replace("{set_v}", "");
             if (f1 == true)
             {
                 l_lastedit.Text = val;

@@ -281,6 +281,8 @@ namespace PelnoNex {
 
             }
 
+            // Values that are not there leave no placeholder behind.
+            setStr = setStr.Replace("{set_u}", "").Replace("{set_m}", "").Replace("{set_date}", "").Replace("{set_v}", "");
             // l_lastedit stays empty unless at least one of date, user, machine or version is
             // present.
             if (set)

@@ -240,11 +240,11 @@ namespace PelnoNex
                     + "\r\n" + T._("Diese Aktion kann nicht rückgängig gemacht werden.") + fin_names,
                     b_delcfgprofil.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
-                    // A UID is removed from all five settings dictionaries so that they keep the
-                    // same keys.
+                    // A UID is removed from all six settings dictionaries, its auth key too.
                     foreach (string cKey in SelInstanzesForDelete)
                     {
                         ClientInternal.myUserSettings.ConIndexer.Remove(cKey);
+                        ClientInternal.myUserSettings.ConIndexerAuth.Remove(cKey);
                         ClientInternal.myUserSettings.ConIndexerHosts.Remove(cKey);
                         ClientInternal.myUserSettings.ConIndexerDesc.Remove(cKey);
                         ClientInternal.myUserSettings.ConIndexerLastSave.Remove(cKey);

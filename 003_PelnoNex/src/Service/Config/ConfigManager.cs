@@ -50,14 +50,17 @@ namespace PelnoNex.Service.Config
 
         internal GeneralConfig GetDefaultGenConfig()
         {
+            // Texts start empty, not null, as the settings form reads them.
             return new GeneralConfig()
             {
                 MAXLOGDAYS = 5,
                 SmtpPort = 25,
                 LOGPATH = "",
                 datadir = "",
-                readers = new Dictionary<string, ReaderConfig>(),
-                SmtpWarnings = new bool[0]
+                set_u = "", set_m = "", set_v = "",
+                SmtpHost = "", SmtpUsername = "", SmtpPassword = "", SmtpSender = "", SmtpRecipients = "",
+                rem_listen_ip = "", remreadersip = "",
+                readers = new Dictionary<string, ReaderConfig>()
             };
         }
 
