@@ -109,3 +109,29 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    using System.Collections.Generic;
+    using System.Reflection;
+    using System.Windows.Forms;
+    using PelnoNex;
+    using PelnoNex.Service.Config;
+
+    public class ProfileFormTests
+    {
+        [Fact]
+        public void ProfileFormShowsDescriptionAndMailSwitch()
+        {
+            var profile = new InstanzConfig { pid = "p1", name = "Profil 1", desc = "Fuhrpark Nord", SmtpActiv = true, login_usr = "max", login_mno = "1000", login_pw = "x", SmtpRecipients = "" };
+            var parent = new BasicInstanzConfiguration.BasicParentInfo { smtp_ac = true, SmtpWarnings = new bool[20], smtp_replicant = "", Readers = new Dictionary<string, PelnoNex.Service.InterCom.InterStructcs.JsonData.ReaderStateEvent>(), alocated_cards = new List<string>() };
+            using (var form = new BasicInstanzConfiguration(profile, parent))
+            {
+                form.Show();
+                Func<string, object> field = n => form.GetType().GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                Assert.Equal("Fuhrpark Nord", ((TextBox)field("t_desc")).Text);
+                Assert.True(((CheckBox)field("smtp_ac")).Checked);
+            }
+        }
+    }
+}

@@ -357,6 +357,9 @@ namespace PelnoNex
 
             CheckLoginData();
 
+            // Loaded here, as b_save_Click stores them back.
+            t_desc.Text = appSettings.desc;
+            smtp_ac.Checked = appSettings.SmtpActiv;
             PendingSMTPState(smtp_ac.Checked);
 
             // When the parent has e-mail off, this profile is forced off and its recipients and
