@@ -1072,13 +1072,12 @@ namespace PelnoNex {
                 ClientInternal.ClientInterpretor.ConReaderInst[ConnectionIndex].Clear();
                 foreach (LoginForClient row in rr)
                     ClientInternal.ClientInterpretor.ConReaderInst[ConnectionIndex][row.index] = row;
-                // This refresh checks and fills from the selected connection, not from the
-                // connection the list came from.
-                if (CardReaderConnectionsView.ConIndex == ClientInternal.ClientInterpretor.SelectedConnection)
+                // The view shows the list of the connection it belongs to.
+                if (CardReaderConnectionsView.ConIndex == ConnectionIndex)
                 {
                     CardReaderConnectionsView.ClearObjects();
-                    if (ClientInternal.ClientInterpretor.ConReaderInst.ContainsKey(ClientInternal.ClientInterpretor.SelectedConnection))
-                        foreach (LoginForClient row in ClientInternal.ClientInterpretor.ConReaderInst[ClientInternal.ClientInterpretor.SelectedConnection].Values)
+                    if (ClientInternal.ClientInterpretor.ConReaderInst.ContainsKey(ConnectionIndex))
+                        foreach (LoginForClient row in ClientInternal.ClientInterpretor.ConReaderInst[ConnectionIndex].Values)
                             CardReaderConnectionsView.ChangeItem(VisibleReaderConState.FromEvent(row));
                 }
             }
