@@ -84,6 +84,7 @@ namespace Tests
         }
     }
 
+    [Collection("ClientState")]
     public class ServiceTests : IDisposable
     {
         readonly ServiceProcess service = new ServiceProcess();

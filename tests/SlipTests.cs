@@ -81,6 +81,7 @@ namespace Tests
     using PelnoNex;
     using PelnoNex.Service.Config;
 
+    [Collection("ClientState")]
     public class SettingsFormTests
     {
         static T Field<T>(object form, string name) { return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form); }
@@ -118,6 +119,7 @@ namespace Tests
     using PelnoNex;
     using PelnoNex.Service.Config;
 
+    [Collection("ClientState")]
     public class ProfileFormTests
     {
         [Fact]

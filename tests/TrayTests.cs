@@ -1,0 +1,99 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PelnoNex;
+using PelnoNex.Service;
+using PelnoNex.UI;
+using Xunit;
+
+// The tests start services on ports of this machine and share static state: one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// The tray program's state is static: its tests run one after another, with user settings in
+    /// a folder of their own.
+    /// </summary>
+    [CollectionDefinition("ClientState", DisableParallelization = true)]
+    public class ClientStateCollection
+    {
+        static ClientStateCollection()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "tray-" + Guid.NewGuid().ToString("N")));
+        }
+
+        public static void Use() { }
+    }
+
+    [Collection("ClientState")]
+    public class TrayTests
+    {
+        public TrayTests() { ClientStateCollection.Use(); }
+
+        static object Private(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        [Fact]
+        public void TextsAreFormattedOnlyWithArguments()
+        {
+            T.SetCultureInfo(null);
+            Assert.Equal("Zuletzt bearbeitet{set_u}{set_m}", T._("Zuletzt bearbeitet{set_u}{set_m}"));
+            Assert.Equal("Profil \"A\" gespeichert", T._("Profil \"{0}\" gespeichert", "A"));
+            Assert.Equal("Profile", T._n("Profil", "Profile", 2));
+        }
+
+        [Fact]
+        public void UserSettingsAreSavedAndLoadedBack()
+        {
+            ClientInternal.myUserSettings = new UserSettings { set_l = "de-DE" };
+            ClientInternal.myUserSettings.ConIndexer["C1"] = "Büro";
+            ClientInternal.myUserSettings.ConIndexerHosts["C1"] = "127.0.0.1#15100#1";
+            ClientInternal.SaveUserSettings();
+            ClientInternal.myUserSettings = null;
+            ClientInternal.LoadUserSettings();
+            Assert.Equal("de-DE", ClientInternal.myUserSettings.set_l);
+            Assert.True(ClientInternal.myUserSettings.set_date > DateTime.Now.AddMinutes(-1));
+            Assert.Equal("Büro", ClientInternal.myUserSettings.ConIndexer["c1"]);
+            Assert.Equal(0, ClientInternal.myUserSettings.ConIndexerAuth.Count);
+        }
+
+        [Fact]
+        public void ConnectionAddedInRemConfigReachesTheClient()
+        {
+            ClientInternal.myUserSettings = new UserSettings();
+            ClientInternal.ClientInterpretor = null;
+            using (var main = new UIMain(new string[0]))
+            using (var config = new RemConfig())
+            {
+                main.Show();
+                var connection = new RemConInfo { UID = "", Name = "Dienst", Desc = "", Host = "127.0.0.1", Port = ServiceProcess.FreePort(), Auth = "key", Active = true, SaveUser = "u", SaveMachine = "m", SaveVersion = "1", SaveDate = DateTime.Now };
+                var answer = config.GetType().GetMethod("bif_OnPresaveConfig", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(config, new object[] { connection });
+                Assert.Equal("OK", answer);
+                var connections = (IDictionary)Private(ClientInternal.ClientInterpretor, "Connections");
+                Assert.True(connections.Contains(connection.UID));
+                main.Close();
+            }
+            ClientInternal.ClientInterpretor = null;
+        }
+
+        [Fact]
+        public void UploadViewTurnsADroppedFileIntoItsRow()
+        {
+            using (var view = new Upload())
+            {
+                var drop = new DataObject(DataFormats.FileDrop, new[] { DDDTests.Data("driver_card_g1.ddd") });
+                view.GetType().GetMethod("fastList_DragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, new object[] { null, new DragEventArgs(drop, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+                var row = ((nav.listv.ObjectListView)Private(view, "fastList")).Objects.Cast<UploadHelperItem>().Single();
+                Assert.Equal("DF00001234567801", row.Number);
+                Assert.Equal("Mustermann", row.Surname);
+            }
+        }
+    }
+}
