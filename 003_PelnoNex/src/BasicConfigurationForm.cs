@@ -1288,9 +1288,10 @@ namespace PelnoNex
 
         private void b_delcfgprofil_Click(object sender, EventArgs e)
         {
-            // GetCellCount counts cells, not rows. With full row selection each row contributes
+            // SelectedCells counts cells, not rows (GetCellCount of the selected cells gives 0 under
+            // Mono). With full row selection each row contributes
             // one cell per column, so the pid list is de-duplicated with Contains.
-            var gv_rows = gv_instanzes.GetCellCount(DataGridViewElementStates.Selected);
+            var gv_rows = gv_instanzes.SelectedCells.Count;
             SelInstanzesForDelete = new List<string>();
             string deletes = "";
             if (gv_rows > 0)

@@ -216,7 +216,7 @@ namespace PelnoNex
         {
             // With FullRowSelect every column of a selected row counts as a cell. For example, 2
             // rows × 7 columns gives 14 cells, so each UID repeats and is deduplicated below.
-            int cnthell = gv_instanzes.GetCellCount(DataGridViewElementStates.Selected);
+            int cnthell = gv_instanzes.SelectedCells.Count;
             SelInstanzesForDelete = new List<string>();
             string fin_names = "";
             if (cnthell > 0)

@@ -33,9 +33,7 @@ namespace PelnoNex.Service.Config
         {
             lock (_lock)
             {
-                var general = Read<GeneralConfig>("general.json");
-                GenCfg = general ?? GetDefaultGenConfig();
-                if (GenCfg.readers == null) GenCfg.readers = new Dictionary<string, ReaderConfig>();
+                GenCfg = General(File.Exists(Folder + "general.json") ? File.ReadAllText(Folder + "general.json") : null) ?? GetDefaultGenConfig();
                 Instanzes = Read<Dictionary<string, InstanzConfig>>("profiles.json") ?? new Dictionary<string, InstanzConfig>();
                 _cardIdents = Read<Dictionary<string, CardIdentificationData>>("cardidents.json") ?? new Dictionary<string, CardIdentificationData>();
                 var tokens = Read<Dictionary<string, string>>("tokens.json") ?? new Dictionary<string, string>();
@@ -160,7 +158,7 @@ namespace PelnoNex.Service.Config
             switch (item.type)
             {
                 case "main":
-                    var general = FromItem<GeneralConfig>(item);
+                    var general = General(Text(item));
                     return general != null && WriteBasicConfig(general, ref result);
                 case "profile":
                     var profile = FromItem<InstanzConfig>(item);
@@ -201,7 +199,7 @@ namespace PelnoNex.Service.Config
                 switch (item.type)
                 {
                     case "main":
-                        data.GenCfg = FromItem<GeneralConfig>(item) ?? data.GenCfg;
+                        data.GenCfg = General(Text(item)) ?? data.GenCfg;
                         break;
                     case "profile":
                         var profile = FromItem<InstanzConfig>(item);
@@ -224,6 +222,24 @@ namespace PelnoNex.Service.Config
         internal MivevioConfig ToInterComDataItem(InstanzConfig config)
         {
             return new MivevioConfig() { type = "profile", index = config.pid, sdata = JsonConvert.SerializeObject(config, Internal.MinimizedJsonSettings) };
+        }
+
+        /// <summary>
+        /// General settings over the defaults, so that a value the text leaves out keeps its
+        /// default; null for no or unreadable text.
+        /// </summary>
+        private GeneralConfig General(string json)
+        {
+            if (string.IsNullOrWhiteSpace(json)) return null;
+            var general = GetDefaultGenConfig();
+            try { JsonConvert.PopulateObject(json, general, Internal.MinimizedJsonSettings); }
+            catch (JsonException ex)
+            {
+                Internal.LogErrorMessage("general settings unreadable", ex, true);
+                return null;
+            }
+            if (general.readers == null) general.readers = new Dictionary<string, ReaderConfig>();
+            return general;
         }
 
         private static string Text(MivevioConfig item)
