@@ -32,7 +32,7 @@ namespace PelnoNex.UI
             tree.Nodes.Clear();
             Add(tree.Nodes, xml.DocumentElement);
             tree.EndUpdate();
-            if (tree.Nodes.Count > 0) tree.Nodes[0].Expand();
+            tree.ExpandAll();
         }
 
         private static void Add(TreeNodeCollection nodes, XmlElement element)
