@@ -109,15 +109,6 @@ namespace Tests
             }
         }
     }
-}
-
-namespace Tests
-{
-    using System.Collections.Generic;
-    using System.Reflection;
-    using System.Windows.Forms;
-    using PelnoNex;
-    using PelnoNex.Service.Config;
 
     [Collection("ClientState")]
     public class ProfileFormTests
