@@ -84,6 +84,32 @@ namespace Tests
         }
 
         [Fact]
+        public void DeletedConnectionLeavesNoAuthKey()
+        {
+            var settings = ClientInternal.myUserSettings = new UserSettings();
+            settings.ConIndexer["c9"] = "Alt";
+            settings.ConIndexerDesc["c9"] = "";
+            settings.ConIndexerLastSave["c9"] = "u#m#1";
+            settings.ConIndexerLastSaveDate["c9"] = "20261214070000";
+            settings.ConIndexerHosts["c9"] = "127.0.0.1#15100#1";
+            settings.ConIndexerAuth["c9"] = "key";
+            using (var config = new RemConfig())
+            {
+                config.Show();
+                ((DataGridView)Private(config, "gv_instanzes")).Rows[0].Selected = true;
+                // The confirmation is a modal message box: answered Yes from within its loop.
+                var yes = new Timer { Interval = 200 };
+                yes.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f != config) f.DialogResult = DialogResult.Yes; };
+                yes.Start();
+                config.GetType().GetMethod("b_delcfgprofil_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(config, new object[] { null, EventArgs.Empty });
+                yes.Stop();
+            }
+            ClientInternal.LoadUserSettings();
+            Assert.False(ClientInternal.myUserSettings.ConIndexer.ContainsKey("c9"));
+            Assert.False(ClientInternal.myUserSettings.ConIndexerAuth.ContainsKey("c9"));
+        }
+
+        [Fact]
         public void UploadViewTurnsADroppedFileIntoItsRow()
         {
             using (var view = new Upload())
