@@ -66,7 +66,7 @@ namespace TachoServer
         }
         private static int _noPointer;
 
-        public static string Json(Event ev) { return JsonConvert.SerializeObject(ev, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }); }
+        public static string Json(object value) { return JsonConvert.SerializeObject(value, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }); }
     }
 
     public class ClientSession : WebSocketBehavior
@@ -130,7 +130,7 @@ namespace TachoServer
             Backend.Print("[UploadDataEvent] " + User.user + " " + upload.reference + " " + upload.uploadtype + " -> " + file + " (" + new FileInfo(file).Length + " bytes)");
             if (!Backend.Acknowledge) return;
             var state = new FenveNor.Tacho.NCommands.CommandState { command = "UploadDataEvent", reference = upload.reference, state = "finish", commandtype = upload.uploadtype == "consumer_import" ? "consumer_import" : null };
-            Send(Backend.Json(new Event { @event = "CommandState", time = DateTime.UtcNow, data = JsonConvert.SerializeObject(state, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }) }));
+            Send(Backend.Json(new Event { @event = "CommandState", time = DateTime.UtcNow, data = Backend.Json(state) }));
         }
 
         internal void SendEvent(Event ev) { Send(Backend.Json(ev)); }
@@ -205,12 +205,12 @@ namespace TachoServer
                         case "getatr": command.type = "GetATR"; break;
                         case "apdu":
                             command.type = "APDU";
-                            command.request = Enumerable.Range(0, words[2].Length / 2).Select(i => Convert.ToByte(words[2].Substring(2 * i, 2), 16)).ToArray();
+                            command.request = FenveNor.DataConverter.StringToByteArrayFastest(words[2].ToUpperInvariant());
                             if (words.Length > 3) command.vehicleid = uint.Parse(words[3]);
                             break;
                         default: command.type = words[1]; break;
                     }
-                    ev = new Event { @event = "SmartCardCommand", time = DateTime.UtcNow, data = JsonConvert.SerializeObject(command, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }) };
+                    ev = new Event { @event = "SmartCardCommand", time = DateTime.UtcNow, data = Backend.Json(command) };
                     break;
                 case "ack":
                     Backend.Acknowledge = words.Length > 1 && words[1] == "on";

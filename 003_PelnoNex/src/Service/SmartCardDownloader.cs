@@ -1510,10 +1510,11 @@ namespace PelnoNex.Service
             mFileData.ef_ic.BuildFile("0005");
             mFileData.ef_application_identification.BuildFile("0501");
             // The second generation has the certificates C100, C101, C108 and C109.
-            var certificates = CardUnit.ef_application_identification.cardGeneration == 2
+            bool gen2 = CardUnit.ef_application_identification.cardGeneration == 2;
+            var certificates = gen2
                 ? new[] { mFileData.ef_cardma_certificate, mFileData.ef_cardsign_certificate, mFileData.ef_ca_certificate, mFileData.ef_link_certificate }
                 : new[] { mFileData.ef_card_certificate, mFileData.ef_ca_certificate };
-            var certificateIds = certificates.Length == 4 ? new[] { "C100", "C101", "C108", "C109" } : new[] { "C100", "C108" };
+            var certificateIds = gen2 ? new[] { "C100", "C101", "C108", "C109" } : new[] { "C100", "C108" };
             for (int i = 0; i < certificates.Length; i++) certificates[i].BuildFile(certificateIds[i]);
             mFileData.ef_identification.BuildFile("0520");
             mFileData.ef_card_download.BuildFile("0509");
