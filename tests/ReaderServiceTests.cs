@@ -257,7 +257,6 @@ namespace Tests
                 StandIn.Wait(() => peer != null);
                 var request = Transferdata.BuildFrame(Encoding.UTF8.GetBytes(JsonHelper.SerializeObjectAsMinJsonString(new Event { @event = "request.login", data = "{}" })));
                 peer.PushMessage(request);
-                StandIn.Wait(() => { lock (received) return received.Count > 6; });
                 var frame = new Transferdata();
                 StandIn.Wait(() => { lock (received) return new Transferdata().AppendData(received.ToArray()); });
                 lock (received) frame.AppendData(received.ToArray());

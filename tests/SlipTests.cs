@@ -76,7 +76,6 @@ namespace Tests
 namespace Tests
 {
     using System.Collections.Generic;
-    using System.Reflection;
     using System.Windows.Forms;
     using PelnoNex;
     using PelnoNex.Service.Config;
@@ -84,8 +83,6 @@ namespace Tests
     [Collection("ClientState")]
     public class SettingsFormTests
     {
-        static T Field<T>(object form, string name) { return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form); }
-
         [Fact]
         public void SettingsOfANetworkConnectionLoadAndCanBeSaved()
         {
@@ -99,12 +96,12 @@ namespace Tests
             using (var form = new BasicConfigurationForm("c1"))
             {
                 form.Show();
-                Assert.Equal(1, Field<ComboBox>(form, "cb_afterfileac").SelectedIndex);
-                var lastEdit = Field<Label>(form, "l_lastedit").Text;
+                Assert.Equal(1, TrayTests.Private<ComboBox>(form, "cb_afterfileac").SelectedIndex);
+                var lastEdit = TrayTests.Private<Label>(form, "l_lastedit").Text;
                 Assert.True(lastEdit.StartsWith("Zuletzt bearbeitet von max am "), lastEdit);
                 Assert.DoesNotContain("{", lastEdit);
-                var states = Field<Dictionary<Control, bool>>(form, "ControlToState");
-                var datadir = Field<TextBox>(form, "t_datadir");
+                var states = TrayTests.Private<Dictionary<Control, bool>>(form, "ControlToState");
+                var datadir = TrayTests.Private<TextBox>(form, "t_datadir");
                 Assert.False(states.ContainsKey(datadir) && !states[datadir], "the disabled data folder field blocks saving");
             }
         }
@@ -121,9 +118,8 @@ namespace Tests
             using (var form = new BasicInstanzConfiguration(profile, parent))
             {
                 form.Show();
-                Func<string, object> field = n => form.GetType().GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-                Assert.Equal("Fuhrpark Nord", ((TextBox)field("t_desc")).Text);
-                Assert.True(((CheckBox)field("smtp_ac")).Checked);
+                Assert.Equal("Fuhrpark Nord", TrayTests.Private<TextBox>(form, "t_desc").Text);
+                Assert.True(TrayTests.Private<CheckBox>(form, "smtp_ac").Checked);
             }
         }
     }

@@ -35,9 +35,9 @@ namespace Tests
     {
         public TrayTests() { ClientStateCollection.Use(); }
 
-        static object Private(object o, string name)
+        internal static T Private<T>(object o, string name)
         {
-            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
         }
 
         [Fact]
@@ -76,7 +76,7 @@ namespace Tests
                 var connection = new RemConInfo { UID = "", Name = "Dienst", Desc = "", Host = "127.0.0.1", Port = ServiceProcess.FreePort(), Auth = "key", Active = true, SaveUser = "u", SaveMachine = "m", SaveVersion = "1", SaveDate = DateTime.Now };
                 var answer = config.GetType().GetMethod("bif_OnPresaveConfig", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(config, new object[] { connection });
                 Assert.Equal("OK", answer);
-                var connections = (IDictionary)Private(ClientInternal.ClientInterpretor, "Connections");
+                var connections = Private<IDictionary>(ClientInternal.ClientInterpretor, "Connections");
                 Assert.True(connections.Contains(connection.UID));
                 main.Close();
             }
@@ -96,7 +96,7 @@ namespace Tests
             using (var config = new RemConfig())
             {
                 config.Show();
-                ((DataGridView)Private(config, "gv_instanzes")).Rows[0].Selected = true;
+                Private<DataGridView>(config, "gv_instanzes").Rows[0].Selected = true;
                 // The confirmation is a modal message box: answered Yes from within its loop.
                 var yes = new Timer { Interval = 200 };
                 yes.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f != config) f.DialogResult = DialogResult.Yes; };
@@ -116,7 +116,7 @@ namespace Tests
             {
                 var drop = new DataObject(DataFormats.FileDrop, new[] { DDDTests.Data("driver_card_g1.ddd") });
                 view.GetType().GetMethod("fastList_DragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, new object[] { null, new DragEventArgs(drop, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
-                var row = ((nav.listv.ObjectListView)Private(view, "fastList")).Objects.Cast<UploadHelperItem>().Single();
+                var row = Private<nav.listv.ObjectListView>(view, "fastList").Objects.Cast<UploadHelperItem>().Single();
                 Assert.Equal("DF00001234567801", row.Number);
                 Assert.Equal("Mustermann", row.Surname);
             }
