@@ -1214,9 +1214,13 @@ namespace PelnoNex.Service
         internal void iOnRemouteServerConnect(string Handler, WebSocketSharp.Server.WebSocketSessionManager webSocketSessionManager)
         {
             if (_onstop) return;
-            RemoveInterComClient(Handler);
-            _interComClients[Handler] = new InterComClient() { Handler = Handler, LocalServer = false, Profil = null };
-            _interComClients[Handler].SetRemote(webSocketSessionManager);
+            // Sessions open on several server threads at once: the table is changed under its lock.
+            lock (LlocalClientsObj)
+            {
+                RemoveInterComClient(Handler);
+                _interComClients[Handler] = new InterComClient() { Handler = Handler, LocalServer = false, Profil = null };
+                _interComClients[Handler].SetRemote(webSocketSessionManager);
+            }
             _RemoteServer.SendData((new TransferConainter(InterComCommandCode.JSONContainer, GetEventData(new Event() { @event = "request.login", time = DateTime.UtcNow }))), Handler, true);
         }
         private ServerInterpretor _ServerInterpretor;
@@ -1224,8 +1228,11 @@ namespace PelnoNex.Service
         internal void iOnLocalServerConnect(string Handler)
         {
             if (_onstop) return;
-            RemoveInterComClient(Handler);
-            _interComClients[Handler] = new InterComClient() { Handler = Handler, LocalServer = true, Profil = null };
+            lock (LlocalClientsObj)
+            {
+                RemoveInterComClient(Handler);
+                _interComClients[Handler] = new InterComClient() { Handler = Handler, LocalServer = true, Profil = null };
+            }
             if (_LocalServer == null) return;
             _LocalServer.SendData((new TransferConainter(InterComCommandCode.JSONContainer, GetEventData(new Event() { @event = "request.login", time = DateTime.UtcNow }))), Handler);
         }
@@ -1246,10 +1253,7 @@ namespace PelnoNex.Service
                     Message = (new TransferConainter(InterComCommandCode.ClientChatEvent, chatevent.GetSendData())).GetBytes();
                 }
 
-                if (_interComClients.ContainsKey(Handler))
-                {
-                    _interComClients.Remove(Handler);
-                }
+                lock (LlocalClientsObj) _interComClients.Remove(Handler);
 
                 if (Message != null) iSendBroadcast(Message);
             }
