@@ -84,12 +84,14 @@ namespace Tests
         public void LoginAckRoundTrips()
         {
             int empty = 0;
-            var ack = new LoginAck(new byte[0], ref empty) { Mid = 5, Uid = 6, MN = "Firma", N1 = "Max", N2 = "Muster", Email = "m@x.de", RefNo = "R1", AllowT2W = true };
+            // umlauts: the length prefixes count characters, so each must be one byte
+            var ack = new LoginAck(new byte[0], ref empty) { Mid = 5, Uid = 6, MN = "Firma", N1 = "Jürgen", N2 = "Müller", Email = "m@x.de", RefNo = "R1", AllowT2W = true };
             int p = 0;
             var data = ack.GetSendData();
             var back = new LoginAck(data, ref p);
             Assert.Equal(data.Length, p);
-            Assert.Equal("Muster", back.N2);
+            Assert.Equal("Jürgen", back.N1);
+            Assert.Equal("Müller", back.N2);
             Assert.Equal(6u, back.Uid);
             Assert.True(back.AllowT2W);
             Assert.False(back.AnyVehicle);

@@ -6,6 +6,11 @@ namespace FenveNor
 {
     public class DataConverter
     {
+        /// <summary>
+        /// The text encoding of the records: Windows-1252, one byte a character on every platform,
+        /// so the character counts written before the strings match their bytes.
+        /// </summary>
+        private static readonly Encoding TextEncoding = Encoding.GetEncoding(1252);
 
 
 
@@ -671,7 +676,7 @@ namespace FenveNor
 
         /// <summary>
         /// Two strings, each written as a four-byte big-endian length followed by that many bytes
-        /// in Encoding.Default. A negative or oversized length makes GetString throw.
+        /// in TextEncoding. A negative or oversized length makes GetString throw.
         /// </summary>
         public static string[] Bytes2ToString(byte[] IN, ref int START)
         {
@@ -679,11 +684,11 @@ namespace FenveNor
 
             int len = getbytes_int(IN, START);
             START = START + 4;
-            ret[0] = Encoding.Default.GetString(IN, START, len);
+            ret[0] = TextEncoding.GetString(IN, START, len);
             START = START + len;
             len = getbytes_int(IN, START);
             START = START + 4;
-            ret[1] = Encoding.Default.GetString(IN, START, len);
+            ret[1] = TextEncoding.GetString(IN, START, len);
             START = START + len;
             return ret;
         }
@@ -695,9 +700,7 @@ namespace FenveNor
         }
 
         /// <summary>
-        /// The prefix holds the character count, not the encoded byte count. These agree only when
-        /// Encoding.Default maps every character to exactly one byte; otherwise the reader slices
-        /// at the wrong place.
+        /// The prefix holds the character count, which is the byte count in TextEncoding.
         /// </summary>
         public static byte[] StringToBytes2(string s1, string s2)
         {
@@ -707,9 +710,9 @@ namespace FenveNor
 
             List<byte> ret = new List<byte>();
             ret.AddRange(setbytes_4(s1.Length,true));
-            ret.AddRange(Encoding.Default.GetBytes(s1));
+            ret.AddRange(TextEncoding.GetBytes(s1));
             ret.AddRange(setbytes_4(s2.Length,true));
-            ret.AddRange(Encoding.Default.GetBytes(s2));
+            ret.AddRange(TextEncoding.GetBytes(s2));
 
             return ret.ToArray();
         }
@@ -875,20 +878,19 @@ namespace FenveNor
             return BytesToMString(IN, ref START);
         }
         /// <summary>
-        /// Layout: a one-byte length followed by that many bytes decoded with Encoding.Default. The
+        /// Layout: a one-byte length followed by that many bytes decoded with TextEncoding. The
         /// longest string this reader can return has 255 bytes.
         /// </summary>
         public static string BytesToMString(byte[] IN, ref int START)
         {
             int elra = (int)IN[START];
             START = START + 1;
-            string ret = Encoding.Default.GetString(IN, START, elra);
+            string ret = TextEncoding.GetString(IN, START, elra);
             START = START + elra;
             return ret;
         }
         /// <summary>
-        /// Strings are cut to 255 characters so the length fits in one byte. The prefix counts
-        /// characters, so multi-byte characters would desynchronise the reader.
+        /// Strings are cut to 255 characters so the length fits in one byte.
         /// </summary>
         public static byte[] MStringToBytes(string s)
         {
@@ -900,7 +902,7 @@ namespace FenveNor
             List<byte> ret = new List<byte>();
             
             ret.Add((byte)s.Length);
-            ret.AddRange(Encoding.Default.GetBytes(s));
+            ret.AddRange(TextEncoding.GetBytes(s));
 
             return ret.ToArray();
         }
@@ -917,7 +919,7 @@ namespace FenveNor
         /// </summary>
         public static string BytesToFString(byte[] IN, int FixedL, ref int START)
         {
-            string ret = Encoding.Default.GetString(IN, START, FixedL);
+            string ret = TextEncoding.GetString(IN, START, FixedL);
             START = START + FixedL;
             return ret;
         }
@@ -930,7 +932,7 @@ namespace FenveNor
         {
             if (s == null) s = "";
 
-            return Encoding.Default.GetBytes(s);
+            return TextEncoding.GetBytes(s);
         }
 
 
@@ -943,19 +945,18 @@ namespace FenveNor
         }
         /// <summary>
         /// Layout: a two-byte big-endian unsigned length followed by that many bytes in
-        /// Encoding.Default.
+        /// TextEncoding.
         /// </summary>
         public static string BytesToSString(byte[] IN, ref int START)
         {
             int elra = (int)getbytes_Ushort(IN, START);
             START = START + 2;
-            string ret = Encoding.Default.GetString(IN, START, elra);
+            string ret = TextEncoding.GetString(IN, START, elra);
             START = START + elra;
             return ret;
         }
         /// <summary>
-        /// Strings are cut to 65535 characters so the length fits in the UInt16 prefix. The prefix
-        /// counts characters rather than encoded bytes.
+        /// Strings are cut to 65535 characters so the length fits in the UInt16 prefix.
         /// </summary>
         public static byte[] SStringToBytes(string s)
         {
@@ -967,7 +968,7 @@ namespace FenveNor
             List<byte> ret = new List<byte>();
 
             ret.AddRange(setUbytes_2((UInt16)s.Length,true));
-            ret.AddRange(Encoding.Default.GetBytes(s));
+            ret.AddRange(TextEncoding.GetBytes(s));
 
 
             return ret.ToArray();
@@ -1303,13 +1304,13 @@ namespace FenveNor
         }
         /// <summary>
         /// Layout: a four-byte big-endian signed length followed by that many bytes in
-        /// Encoding.Default.
+        /// TextEncoding.
         /// </summary>
         public static string BytesToString(byte[] IN, ref int START)
         {
             int elra = (int)getbytes_int(IN, START);
             START = START + 4;
-            string ret = Encoding.Default.GetString(IN, START, elra);
+            string ret = TextEncoding.GetString(IN, START, elra);
             START = START + elra;
             return ret;
         }
@@ -1320,7 +1321,7 @@ namespace FenveNor
             List<byte> ret = new List<byte>();
 
             ret.AddRange(setbytes_4(s.Length,true));
-            ret.AddRange(Encoding.Default.GetBytes(s));
+            ret.AddRange(TextEncoding.GetBytes(s));
 
 
             return ret.ToArray();
@@ -1471,7 +1472,7 @@ namespace FenveNor
 
         public static byte[] StringToByteArray(string str)
         {
-            return Encoding.Default.GetBytes(str);
+            return TextEncoding.GetBytes(str);
         }
 
         /// <summary>
@@ -1610,8 +1611,7 @@ namespace FenveNor
         }
 
         /// <summary>
-        /// Decodes bytesRead bytes starting at readfrom using Encoding.Default. The result depends
-        /// on the system code page.
+        /// Decodes bytesRead bytes starting at readfrom using TextEncoding.
         /// </summary>
         public static string ByteArrayToString(byte[] ArrayToConvert, int bytesRead, int readfrom)
         {
@@ -1621,7 +1621,7 @@ namespace FenveNor
                 cac[i - readfrom] = ArrayToConvert[i];
             }
 
-            return Encoding.Default.GetString(cac, 0, cac.Length);
+            return TextEncoding.GetString(cac, 0, cac.Length);
         }
 
         #endregion aushilfsmethoden
