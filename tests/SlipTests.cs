@@ -76,7 +76,10 @@ namespace Tests
 namespace Tests
 {
     using System.Collections.Generic;
+    using System.IO;
+    using System.Reflection;
     using System.Windows.Forms;
+    using Newtonsoft.Json;
     using PelnoNex;
     using PelnoNex.Service.Config;
 
@@ -103,6 +106,49 @@ namespace Tests
                 var states = TrayTests.Private<Dictionary<Control, bool>>(form, "ControlToState");
                 var datadir = TrayTests.Private<TextBox>(form, "t_datadir");
                 Assert.False(states.ContainsKey(datadir) && !states[datadir], "the disabled data folder field blocks saving");
+            }
+        }
+        [Fact]
+        public void ReaderGridBindsTheChosenProfileByItsPid()
+        {
+            using (var service = new ServiceProcess())
+            {
+                int port = ServiceProcess.FreePort();
+                service.WriteConfig("general.json", new GeneralConfig { set_date = DateTime.Now, readers = new Dictionary<string, ReaderConfig> { { "r1", new ReaderConfig { idx = "r1", name = "Leser r1", instanz = "p1" } } } });
+                service.WriteConfig("profiles.json", new Dictionary<string, InstanzConfig> { { "p1", new InstanzConfig { pid = "p1", name = "Profil 1", Inactive = true } }, { "p2", new InstanzConfig { pid = "p2", name = "Profil 2", Inactive = true } } });
+                service.Start("-remoteserverport=" + port, "-disablereaderremoteserver=1");
+                Assert.True(ServiceProcess.Listens(port, 30));
+                ClientInternal.myUserSettings = new UserSettings();
+                ClientInternal.SaveUserSettings();
+                ClientInternal.ClientInterpretor = null;
+                using (var main = new UIMain(new string[0]))
+                {
+                    main.Show();
+                    ClientInternal.ClientInterpretor.InitConnection(new RemConInfo { UID = "c1", Host = "127.0.0.1", Port = port, Auth = "managekey", Active = true });
+                    StandIn.Wait(() => { Application.DoEvents(); return ClientInternal.ClientInterpretor.LastConfig.ContainsKey("c1"); }, 30);
+                    foreach (var idx in new[] { "r1", "r2" })
+                        ClientInternal.ClientReaderFinder.FireElement("add", new ExtReaderList { name = "Leser " + idx, virtual_index = idx, type = "pcsc", vendor = "", serial = "", ver = "" }, "c1");
+                    using (var form = new BasicConfigurationForm("c1"))
+                    {
+                        form.Show();
+                        var grid = TrayTests.Private<DataGridView>(form, "cfg_readers");
+                        Assert.Equal("Profil 1", grid.Rows[0].Cells[10].FormattedValue);
+                        // the second profile is picked for the second reader; the first reader's cell is only looked at
+                        grid.CurrentCell = grid.Rows[1].Cells[10];
+                        grid.BeginEdit(true);
+                        ((ComboBox)grid.EditingControl).SelectedIndex = 2;
+                        grid.EndEdit();
+                        grid.CurrentCell = grid.Rows[0].Cells[10];
+                        grid.BeginEdit(true);
+                        grid.EndEdit();
+                        form.GetType().GetMethod("b_save_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                    }
+                    var saved = JsonConvert.DeserializeObject<GeneralConfig>(File.ReadAllText(service.DataDir + "config/general.json")).readers;
+                    Assert.Equal("p1", saved["r1"].instanz);
+                    Assert.Equal("p2", saved["r2"].instanz);
+                    main.Close();
+                }
+                ClientInternal.ClientInterpretor = null;
             }
         }
     }

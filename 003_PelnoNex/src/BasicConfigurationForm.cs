@@ -429,6 +429,8 @@ namespace PelnoNex
                     }
                 };
                 cfg_readers.CellFormatting += cfg_readers_CellFormatting;
+                // Mono's combo editor starts at the first profile, not at the cell's.
+                cfg_readers.EditingControlShowing += (o, ev) => { if (ev.Control is ComboBox) ((ComboBox)ev.Control).SelectedValue = cfg_readers.CurrentCell.Value; };
                 cfg_readers.DataSource = readertable;
             }
 
@@ -453,6 +455,12 @@ namespace PelnoNex
             }
             else
                 cfg_readers.Rows[e.RowIndex].Cells[4].Style = cfg_readers.DefaultCellStyle;
+            // Mono's combo cell shows its value, the pid: show the profile's name instead.
+            if (cfg_readers.Columns[e.ColumnIndex] is DataGridViewComboBoxColumn && e.Value is string && appInstanzes.ContainsKey((string)e.Value))
+            {
+                e.Value = appInstanzes[(string)e.Value].name;
+                e.FormattingApplied = true;
+            }
         }
 
         private void gv_instanzes_CellClick(object sender, DataGridViewCellEventArgs e)
@@ -1749,7 +1757,8 @@ namespace PelnoNex
             foreach (DataRow r in readertable.Rows)
             {
                 string newinstanz = (string)r["uid"];
-                if (!appInstanzes.ContainsKey(newinstanz)) newinstanz = "";
+                // Mono's combo cell stores the profile name it shows, not the pid behind it.
+                if (!appInstanzes.ContainsKey(newinstanz)) newinstanz = appInstanzes.Keys.FirstOrDefault(k => appInstanzes[k].name == newinstanz) ?? "";
                 ReaderConfig rc = new ReaderConfig()
                 {
                     name = (string)r["readerbn"],

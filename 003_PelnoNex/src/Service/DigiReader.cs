@@ -88,11 +88,11 @@ namespace PelnoNex.Service
                                 bool DigiDown = false;
                                 // A DIGIDOWN folder wins, and the download folder is only checked
                                 // when it is absent. Any I/O error here counts as "not found".
-                                try { if (Directory.Exists(d.Name + "DIGIDOWN" + Program.DirectorySeparatorChar) == true) { DigiDown = true; } } catch { }
+                                try { if (Directory.Exists(Path.Combine(d.Name, "DIGIDOWN") + Program.DirectorySeparatorChar) == true) { DigiDown = true; } } catch { }
                                 bool VDOSD = false;
                                 // A download folder counts only if it holds at least one *.DDD
                                 // file at its top level.
-                                if (DigiDown == false) { try { if (Directory.Exists(d.Name + "download" + Program.DirectorySeparatorChar) == true) { if (Directory.GetFiles(d.Name + "download" + Program.DirectorySeparatorChar, "*.DDD").Length > 0) { VDOSD = true; } } } catch { } }
+                                if (DigiDown == false) { try { if (Directory.Exists(Path.Combine(d.Name, "download") + Program.DirectorySeparatorChar) == true) { if (Directory.GetFiles(Path.Combine(d.Name, "download") + Program.DirectorySeparatorChar, "*.DDD").Length > 0) { VDOSD = true; } } } catch { } }
 
                                 if (DigiDown == true || VDOSD == true)
                                 {
@@ -108,7 +108,7 @@ namespace PelnoNex.Service
                                     List<string> ViableDir = new List<string>();
                                     if (DigiDown)
                                     {
-                                        Dir = d.Name + "DIGIDOWN" + Program.DirectorySeparatorChar;
+                                        Dir = Path.Combine(d.Name, "DIGIDOWN") + Program.DirectorySeparatorChar;
                                         // DigiDown keeps card and vehicle unit files in the CARD
                                         // and VU subfolders. Files directly under DIGIDOWN are
                                         // never read.
@@ -118,7 +118,7 @@ namespace PelnoNex.Service
 
                                     if (VDOSD)
                                     {
-                                        Dir = d.Name + "download" + Program.DirectorySeparatorChar;
+                                        Dir = Path.Combine(d.Name, "download") + Program.DirectorySeparatorChar;
                                         if (Directory.Exists(Dir) == true) { ViableDir.Add(Dir); }
                                     }
 
