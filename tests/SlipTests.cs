@@ -118,14 +118,8 @@ namespace Tests
                 service.WriteConfig("profiles.json", new Dictionary<string, InstanzConfig> { { "p1", new InstanzConfig { pid = "p1", name = "Profil 1", Inactive = true } }, { "p2", new InstanzConfig { pid = "p2", name = "Profil 2", Inactive = true } } });
                 service.Start("-remoteserverport=" + port, "-disablereaderremoteserver=1");
                 Assert.True(ServiceProcess.Listens(port, 30));
-                ClientInternal.myUserSettings = new UserSettings();
-                ClientInternal.SaveUserSettings();
-                ClientInternal.ClientInterpretor = null;
-                using (var main = new UIMain(new string[0]))
+                using (var main = TrayTests.ConnectedTray(port))
                 {
-                    main.Show();
-                    ClientInternal.ClientInterpretor.InitConnection(new RemConInfo { UID = "c1", Host = "127.0.0.1", Port = port, Auth = "managekey", Active = true });
-                    StandIn.Wait(() => { Application.DoEvents(); return ClientInternal.ClientInterpretor.LastConfig.ContainsKey("c1"); }, 30);
                     foreach (var idx in new[] { "r1", "r2" })
                         ClientInternal.ClientReaderFinder.FireElement("add", new ExtReaderList { name = "Leser " + idx, virtual_index = idx, type = "pcsc", vendor = "", serial = "", ver = "" }, "c1");
                     using (var form = new BasicConfigurationForm("c1"))

@@ -110,16 +110,52 @@ namespace Tests
         }
 
         [Fact]
-        public void UploadViewTurnsADroppedFileIntoItsRow()
+        public void UploadViewSendsADroppedFileAndShowsItsResult()
         {
-            using (var view = new Upload())
+            using (var service = new ServiceProcess())
             {
-                var drop = new DataObject(DataFormats.FileDrop, new[] { DDDTests.Data("driver_card_g1.ddd") });
-                view.GetType().GetMethod("fastList_DragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, new object[] { null, new DragEventArgs(drop, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
-                var row = Private<nav.listv.ObjectListView>(view, "fastList").Objects.Cast<UploadHelperItem>().Single();
-                Assert.Equal("DF00001234567801", row.Number);
-                Assert.Equal("Mustermann", row.Surname);
+                int port = ServiceProcess.FreePort();
+                service.WriteConfig("general.json", new PelnoNex.Service.Config.GeneralConfig { set_date = DateTime.Now });
+                service.WriteConfig("profiles.json", new Dictionary<string, PelnoNex.Service.Config.InstanzConfig> { { "p1", new PelnoNex.Service.Config.InstanzConfig { pid = "p1", name = "Profil 1", login_usr = "max", login_pw = "x", login_mno = "1000" } } });
+                service.Start("-remoteserverport=" + port, "-disablereaderremoteserver=1", "-clientwebsocket=ws://127.0.0.1:" + ServiceProcess.FreePort() + "/mivevio/");
+                Assert.True(ServiceProcess.Listens(port, 30));
+                using (var main = ConnectedTray(port))
+                {
+                    var view = Private<Upload>(main, "UploadView");
+                    var drop = new DataObject(DataFormats.FileDrop, new[] { DDDTests.Data("driver_card_g1.ddd") });
+                    view.GetType().GetMethod("fastList_DragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, new object[] { null, new DragEventArgs(drop, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+                    var row = Private<nav.listv.ObjectListView>(view, "fastList").Objects.Cast<UploadHelperItem>().Single();
+                    Assert.Equal("DF00001234567801", row.Number);
+                    Assert.Equal("Mustermann", row.Surname);
+                    view.GetType().GetMethod("bSend_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, new object[] { null, EventArgs.Empty });
+                    StandIn.Wait(() => { Application.DoEvents(); return row.UploadStateAv; }, 20);
+                    Assert.True(row.UploadState);
+                    Assert.Single(Directory.GetFiles(service.DataDir + "data/Upload/p1"));
+                    main.Close();
+                }
+                ClientInternal.ClientInterpretor = null;
             }
+        }
+
+        /// <summary>
+        /// The tray program with a saved network connection "c1" to the service on the given port,
+        /// once it has selected the service's first profile.
+        /// </summary>
+        internal static UIMain ConnectedTray(int port)
+        {
+            var settings = ClientInternal.myUserSettings = new UserSettings();
+            settings.ConIndexer["c1"] = "Dienst";
+            settings.ConIndexerDesc["c1"] = "";
+            settings.ConIndexerLastSave["c1"] = "u#m#1";
+            settings.ConIndexerLastSaveDate["c1"] = "20261214070000";
+            settings.ConIndexerHosts["c1"] = "127.0.0.1#" + port + "#1";
+            settings.ConIndexerAuth["c1"] = "managekey";
+            ClientInternal.SaveUserSettings();
+            ClientInternal.ClientInterpretor = null;
+            var main = new UIMain(new string[0]);
+            main.Show();
+            StandIn.Wait(() => { Application.DoEvents(); return ClientInternal.ClientInterpretor.SelectedConnection == "c1"; }, 30);
+            return main;
         }
     }
 }

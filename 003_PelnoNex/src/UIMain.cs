@@ -1250,6 +1250,14 @@ namespace PelnoNex {
 
                 }
 
+                // Each file of an upload reports its result; the upload view keeps its rows under
+                // the file's hash.
+                if (ev.@event == "UploadDataEvent")
+                {
+                    var result = PusherHelper.Deserialize<FenveNor.Tacho.NCommands.UploadDataEvent>(ev.data);
+                    this.OnIntercomOtherUploadStateEvent(new OtherUploadStateEvent() { State = OtherUploadState.FileUploadState, FileState = result.datastate == "finish", File = new FenveNor.Tacho.Commands.UploadFile() { CRC = result.datainfo.crc } }, ConnectionIndex);
+                }
+
                 if (ev.@event == "CommandState")
                     this.OnIntercomCommandAcknowledgmentEvent(PusherHelper.Deserialize<CommandState>(ev.data), ConnectionIndex);
 
