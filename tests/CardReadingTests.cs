@@ -82,6 +82,14 @@ namespace Tests
             string hash;
             using (var sha1 = SHA1.Create()) hash = BitConverter.ToString(sha1.ComputeHash(Encoding.ASCII.GetBytes(hex(0x0005) + hex(0x0002) + "4"))).Replace("-", "");
             StandIn.Wait(() => { lock (backendOutput) return backendOutput.ToString().Contains("\"hash\":\"" + hash + "\""); }, 30);
+
+            // the first-generation company card's identification comes from a session the backend
+            // relays, once the session has read its EF_Identification
+            foreach (var apdu in new[] { "00A4040C06FF544143484F", "00A4020C020520", "00B000008B" })
+                processes[0].StandardInput.WriteLine("card apdu " + apdu);
+            var idents = service.DataDir + "config/cardidents.json";
+            StandIn.Wait(() => File.Exists(idents) && File.ReadAllText(idents).Contains(hash), 30);
+            StandIn.Wait(() => { lock (backendOutput) return backendOutput.ToString().Contains("\"Number\":\"D000001234567001\""); }, 10);
         }
 
         [Fact]

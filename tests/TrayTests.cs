@@ -137,6 +137,23 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void SourceDataShowsTheCardHolderAndNumber()
+        {
+            var file = DDDTests.Data("driver_card_g1.ddd");
+            var helper = new DDDFileHelper();
+            using (var form = new frm_srcdata("C", helper.TryGetDDDParser(file), helper.TryGetDDDXML(file), false, true))
+            {
+                var rows = Private<nav.listv.ObjectListView>(form, "fastList").Objects.Cast<frm_srcdata.XiSourceItem>().ToDictionary(r => r.PropertyName, r => r.Value);
+                const string id = "cardUnitClass.ef_identification.";
+                Assert.Equal("Mustermann", rows[id + "driverCardHolderIdentification.cardHolderName.holderSurname.name"]);
+                Assert.Equal("Max", rows[id + "driverCardHolderIdentification.cardHolderName.holderFirstNames.name"]);
+                Assert.Equal(new DateTime(1980, 5, 17), rows[id + "driverCardHolderIdentification.cardHolderBirthDate.date"]);
+                Assert.Equal("KBA Flensburg", rows[id + "cardIdentification.cardIssuingAuthorityName.name"]);
+                Assert.Equal("DF00001234567801", rows[id + "cardIdentification.cardNumber.number"]);
+            }
+        }
+
         /// <summary>
         /// The tray program with a saved network connection "c1" to the service on the given port,
         /// once it has selected the service's first profile.

@@ -11,6 +11,7 @@ namespace nav.DDD
         /// <summary>
         /// Watches SELECT and READ BINARY exchanges: after EF_Identification (0520) is selected,
         /// the bytes read from it are collected until the identification of the card type is whole.
+        /// A response is the data the card returned, without its status word.
         /// </summary>
         public class G1CardIdent
         {
@@ -25,19 +26,17 @@ namespace nav.DDD
 
             public bool InsepectCardDataForG1Ident(byte[] request, byte[] response, short cardType, ref bool beginCardSpy)
             {
-                if (request == null || request.Length < 4 || response == null || response.Length < 2) return false;
-                bool ok = response[response.Length - 2] == 0x90 && response[response.Length - 1] == 0x00;
+                if (request == null || request.Length < 4) return false;
                 if (request[1] == 0xA4)
                 {
-                    beginCardSpy = ok && request.Length >= 7 && request[request.Length - 2] == 0x05 && request[request.Length - 1] == 0x20;
+                    beginCardSpy = request.Length >= 7 && request[request.Length - 2] == 0x05 && request[request.Length - 1] == 0x20;
                     _buffer.Clear();
                     return false;
                 }
-                if (!beginCardSpy || request[1] != 0xB0 || !ok) return false;
+                if (!beginCardSpy || request[1] != 0xB0 || response == null) return false;
                 int offset = ((request[2] & 0x7F) << 8) | request[3];
-                var data = response.Take(response.Length - 2).ToArray();
-                while (_buffer.Count < offset + data.Length) _buffer.Add(0);
-                for (int i = 0; i < data.Length; i++) _buffer[offset + i] = data[i];
+                while (_buffer.Count < offset + response.Length) _buffer.Add(0);
+                for (int i = 0; i < response.Length; i++) _buffer[offset + i] = response[i];
                 if (_buffer.Count < IdentificationSize(cardType)) return false;
                 IdentData = _buffer.Take(IdentificationSize(cardType)).ToArray();
                 beginCardSpy = false;
@@ -46,7 +45,7 @@ namespace nav.DDD
 
             /// <summary>
             /// CardIdentification (65 bytes) and the holder: 78 driver, 146 workshop or control,
-            /// 74 company - the card a vehicle unit reads from is a company card.
+            /// 74 company.
             /// </summary>
             private static int IdentificationSize(short cardType)
             {

@@ -11,7 +11,7 @@ namespace nav.DDD.DDDClass
 {
     /// <summary>
     /// The card and equipment types as the cards store them (EquipmentType); DIGITAL_TACHO is the
-    /// vehicle unit, EMPTY_CARD no card at all.
+    /// card a vehicle unit reads in a remote session, the company card; EMPTY_CARD no card at all.
     /// </summary>
     public enum CardEquipmentType : short
     {
@@ -20,8 +20,8 @@ namespace nav.DDD.DDDClass
         WorkshopCard = 2,
         ControlCard = 3,
         CompanyCard = 4,
+        DIGITAL_TACHO = CompanyCard,
         ManufacturingCard = 5,
-        DIGITAL_TACHO = 6,
         MotionSensor = 7,
         EMPTY_CARD = 255
     }
@@ -77,6 +77,7 @@ namespace nav.DDD.DDDClass
             catch (ArgumentException) { return DateTime.MinValue; }
         }
         internal static int Bcd(byte b) { return (b >> 4) * 10 + (b & 0x0F); }
+        public DateTime date { get { return GetDateTime(); } }
         public override string ToString() { var d = GetDateTime(); return d == DateTime.MinValue ? "" : d.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture); }
     }
 
@@ -85,9 +86,9 @@ namespace nav.DDD.DDDClass
     /// </summary>
     public class Name
     {
-        private readonly string _text;
-        public Name() { _text = ""; }
-        public Name(byte[] data) { _text = data.Length == 0 ? "" : Decode(data[0], data.Skip(1).ToArray()); }
+        public Name() { name = ""; }
+        public Name(byte[] data) { name = data.Length == 0 ? "" : Decode(data[0], data.Skip(1).ToArray()); }
+        public string name { get; private set; }
         internal static string Decode(byte codePage, byte[] text)
         {
             Encoding encoding;
@@ -95,7 +96,7 @@ namespace nav.DDD.DDDClass
             catch (ArgumentException) { encoding = Encoding.GetEncoding("iso-8859-1"); }
             return encoding.GetString(text).Replace("\0", "").Trim();
         }
-        public override string ToString() { return _text; }
+        public override string ToString() { return name; }
     }
 
     /// <summary>
@@ -104,15 +105,15 @@ namespace nav.DDD.DDDClass
     /// </summary>
     public class CardNumber
     {
-        private readonly string _number;
-        public CardNumber() { _number = ""; ownerIdentification = ""; }
+        public CardNumber() { number = ""; ownerIdentification = ""; }
         public CardNumber(byte[] data)
         {
-            _number = Encoding.ASCII.GetString(data).Replace("\0", "").Trim();
-            ownerIdentification = _number.Length > 13 ? _number.Substring(0, 13).Trim() : _number;
+            number = Encoding.ASCII.GetString(data).Replace("\0", "").Trim();
+            ownerIdentification = number.Length > 13 ? number.Substring(0, 13).Trim() : number;
         }
+        public string number { get; private set; }
         public string ownerIdentification { get; private set; }
-        public override string ToString() { return _number; }
+        public override string ToString() { return number; }
     }
 
     public class FullCardNumber

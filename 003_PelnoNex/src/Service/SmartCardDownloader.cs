@@ -955,12 +955,6 @@ namespace PelnoNex.Service
                             // Gen1 company cards never read identification here. They finish with
                             // cached data if found, otherwise with identification built from the
                             // cached files.
-                            if (!_Gen2Card)
-                            {
-                                _handler.mReaderState.Type = FenveNor.Tacho.Commands.EquipmentType.CompanyCard;
-                                foundinfo = true;
-                            }
-
                             if (!foundinfo)
                             {
                                 // Only Gen2 company cards without a cache hit read identification
