@@ -101,13 +101,14 @@ namespace Tests
         [Fact]
         public void CheckConfigPrintsTheWarnings()
         {
-            var good = StartReaderService(DataDir("{\"active\":true,\"fortype\":\"pcsc\",\"id\":\"a\",\"connections\":{\"tcpsocket\":{\"active\":true,\"iporhostname\":\"127.0.0.1\",\"port\":15001}}}"), "-checkconfig");
+            var good = StartReaderService(DataDir("{\"active\":true,\"fortype\":\"pcsc\",\"id\":\"a\",\"connections\":{\"tcpsocket\":{\"active\":true,\"iporhostname\":\"127.0.0.1\",\"port\":15001,\"auth_token\":\"t\"}}}"), "-checkconfig");
             var goodOut = good.StandardOutput.ReadToEnd();
             good.WaitForExit();
             Assert.Equal(0, good.ExitCode);
             Assert.Contains("no configuration errors found.", goodOut);
 
-            var none = StartReaderService(DataDir("{\"active\":true,\"fortype\":\"pcsc\",\"id\":\"a\",\"connections\":{}}"), "-checkconfig");
+            // a TCP entry without its port is no connection
+            var none = StartReaderService(DataDir("{\"active\":true,\"fortype\":\"pcsc\",\"id\":\"a\",\"connections\":{\"tcpsocket\":{\"active\":true,\"iporhostname\":\"127.0.0.1\",\"auth_token\":\"t\"}}}"), "-checkconfig");
             var noneOut = none.StandardOutput.ReadToEnd();
             none.WaitForExit();
             Assert.Equal(1, none.ExitCode);

@@ -505,14 +505,14 @@ namespace mivevio.reader.pcsc
                             {
                                 if (cfg.connections.tcpsocket != null)
                                 {
-                                    if (cfg.connections.tcpsocket.CanUseThisEntry())
+                                    if (cfg.connections.tcpsocket.CanUseThisEntry(true))
                                     {
                                         result = result + (!string.IsNullOrWhiteSpace(result) ? "\n" : "") + "- [FATAL] instance configuration invalid (using tcp mode but no id set!)";
                                     } 
                                 }
                             }
                         } 
-                        else if (cfg.id == "local" && cfg.connections != null && cfg.connections.tcpsocket != null && cfg.connections.tcpsocket.CanUseThisEntry())
+                        else if (cfg.id == "local" && cfg.connections != null && cfg.connections.tcpsocket != null && cfg.connections.tcpsocket.CanUseThisEntry(true))
                         {
                             // The id "local" is the one Start gives to pipe-only setups, so it is
                             // rejected when TCP is usable.
@@ -538,7 +538,7 @@ namespace mivevio.reader.pcsc
 
                                 if (cfg.connections.tcpsocket != null)
                                 {
-                                    if (cfg.connections.tcpsocket.CanUseThisEntry())
+                                    if (cfg.connections.tcpsocket.CanUseThisEntry(true))
                                     {
                                         any_tunnel_has_sucess = true;
                                     }

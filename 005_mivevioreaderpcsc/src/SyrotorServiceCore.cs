@@ -68,7 +68,7 @@ namespace mivevio.reader.pcsc
                     {
                         if (string.IsNullOrWhiteSpace(cfg.id))
                         {
-                            if (cfg.connections == null || cfg.connections.tcpsocket == null || cfg.connections.tcpsocket.CanUseThisEntry()==false)
+                            if (cfg.connections == null || cfg.connections.tcpsocket == null || cfg.connections.tcpsocket.CanUseThisEntry(true)==false)
                             {
                                 // This writes to the shared configuration, so the later login
                                 // reply sends "local" as its index.
@@ -95,7 +95,7 @@ namespace mivevio.reader.pcsc
 
                                 if (cfg.connections.tcpsocket != null)
                                 {
-                                    if (cfg.connections.tcpsocket.CanUseThisEntry() == true)
+                                    if (cfg.connections.tcpsocket.CanUseThisEntry(true) == true)
                                     {
                                         any_tunnel_has_sucess = true;
                                         tcp_config = cfg.connections.tcpsocket;
