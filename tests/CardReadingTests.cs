@@ -43,6 +43,20 @@ namespace Tests
 
         static string Key(string reader) { return "r1.pcsc.0-" + reader + "|PCSC stand-in"; }
 
+        /// <summary>
+        /// The content of a data file (block type 0) in a card image.
+        /// </summary>
+        static byte[] Block(byte[] image, int fid)
+        {
+            int p = 0;
+            while (true)
+            {
+                int f = (image[p] << 8) | image[p + 1], len = (image[p + 3] << 8) | image[p + 4];
+                if (f == fid && image[p + 2] == 0) return image.Skip(p + 5).Take(len).ToArray();
+                p += 5 + len;
+            }
+        }
+
         [Fact]
         public void CardsAreDownloadedUploadedAndIdentified()
         {
@@ -62,6 +76,7 @@ namespace Tests
             var readerData = Path.Combine(Path.GetTempPath(), "r-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(readerData);
             File.WriteAllText(Path.Combine(readerData, "config.json"), "{\"active\":true,\"fortype\":\"pcsc\",\"id\":\"r1\",\"connections\":{\"tcpsocket\":{\"active\":true,\"iporhostname\":\"127.0.0.1\",\"port\":" + readerPort + ",\"auth_token\":\"readertoken\"}}}");
+            long started = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             Run("mivevio.reader.pcsc.exe", "-runasservice 1 -appdatapath=" + readerData + "/", new Dictionary<string, string> { { "PCSC_STANDIN_DIR", readers } });
 
             var uploaded = Path.Combine(storage, "max@1000");
@@ -74,11 +89,15 @@ namespace Tests
             parser.ParseFile(Directory.GetFiles(uploaded).Single(f => f.Contains("DW00000000042001")), false, false, true);
             Assert.Equal(2, parser.cardUnitClass.ef_application_identification.cardGeneration);
             Assert.True(Directory.Exists(service.DataDir + "data/Archiv/CARD/DF00001234567801"));
+            // the download time goes back to the driver card's EF_Card_Download, counted in UTC
+            Func<long> downloadTime = () => { var b = Block(File.ReadAllBytes(Path.Combine(readers, "Driver", "card.ddd")), 0x050E); return (b[0] << 24) | (b[1] << 16) | (b[2] << 8) | b[3]; };
+            StandIn.Wait(() => downloadTime() >= started, 20);
+            Assert.InRange(downloadTime(), started, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
             // the company card is identified by the hash of its chip files and type, which its
             // reader state carries to the backend
             var image = File.ReadAllBytes(DDDTests.Data("company_card_g1.ddd"));
-            Func<int, string> hex = fid => { int p = 0; while (true) { int f = (image[p] << 8) | image[p + 1], len = (image[p + 3] << 8) | image[p + 4]; if (f == fid) return BitConverter.ToString(image, p + 5, len).Replace("-", ""); p += 5 + len; } };
+            Func<int, string> hex = fid => BitConverter.ToString(Block(image, fid)).Replace("-", "");
             string hash;
             using (var sha1 = SHA1.Create()) hash = BitConverter.ToString(sha1.ComputeHash(Encoding.ASCII.GetBytes(hex(0x0005) + hex(0x0002) + "4"))).Replace("-", "");
             StandIn.Wait(() => { lock (backendOutput) return backendOutput.ToString().Contains("\"hash\":\"" + hash + "\""); }, 30);
@@ -90,14 +109,6 @@ namespace Tests
             var idents = service.DataDir + "config/cardidents.json";
             StandIn.Wait(() => File.Exists(idents) && File.ReadAllText(idents).Contains(hash), 30);
             StandIn.Wait(() => { lock (backendOutput) return backendOutput.ToString().Contains("\"Number\":\"D000001234567001\""); }, 10);
-        }
-
-        [Fact]
-        public void DownloadTimeIsCountedInUtc()
-        {
-            var utc = new DateTime(2024, 3, 5, 12, 0, 0, DateTimeKind.Utc);
-            Assert.Equal(1709640000, PelnoNex.Service.SmartCardDownloader.Date2Timestamp(utc));
-            Assert.Equal(1709640000, PelnoNex.Service.SmartCardDownloader.Date2Timestamp(utc.ToLocalTime()));
         }
     }
 }

@@ -44,18 +44,26 @@ namespace Tests
         public void DateRoundTrips()
         {
             var d = new DateTime(2024, 2, 29, 13, 14, 15);
-            Assert.Equal(d, DataConverter.BytesToDateTime(DataConverter.DateTimeToBytes(d)));
+            var bytes = DataConverter.DateTimeToBytes(d);
+            Assert.Equal(DataConverter.StringToByteArrayFastest("07E8021D0D0E0F"), bytes);
+            Assert.Equal(d, DataConverter.BytesToDateTime(bytes));
         }
 
         [Fact]
         public void ProtRoundTripsFlaggedFields()
         {
-            var prot = new Prot(new byte[3]) { Command = 0x1234, Flags = ProtFlags.Id | ProtFlags.ItemId, Id = 7, Iid = 9, Data = new byte[] { 0xAA } };
+            var date = new DateTime(2024, 2, 29, 13, 14, 15);
+            var prot = new Prot(new byte[3]) { Command = 0x1234, Flags = ProtFlags.Date | ProtFlags.Gps | ProtFlags.GpsDirection | ProtFlags.Id | ProtFlags.UserId | ProtFlags.ItemId, Date = date, Lat = 53.55, Lng = 9.99, Speed = 80, Direction = 270, Id = 7, Uid = 8, Iid = 9, Data = new byte[] { 0xAA } };
             var back = new Prot(prot.GetSendData());
             Assert.Equal(0x1234, back.Command);
+            Assert.Equal(date, back.Date);
+            Assert.Equal(53.55, back.Lat, 5);
+            Assert.Equal(9.99, back.Lng, 5);
+            Assert.Equal(80, back.Speed);
+            Assert.Equal(270, back.Direction);
             Assert.Equal(7u, back.Id);
+            Assert.Equal(8u, back.Uid);
             Assert.Equal(9u, back.Iid);
-            Assert.Equal(0u, back.Uid);
             Assert.Equal(new byte[] { 0xAA }, back.Data);
         }
     }
@@ -100,13 +108,24 @@ namespace Tests
         [Fact]
         public void VehicleConvertsBetweenFormats()
         {
-            var old = new FenveNor.Tacho.Commands.Vehicle { Id = 3, Name = "", Number = "HH-AB 1", DriverNumber = "", CoDriverNumber = "", LastRead = DateTime.MinValue };
+            var old = new FenveNor.Tacho.Commands.Vehicle
+            {
+                Id = 3, Name = "", Number = "HH-AB 1", DriverNumber = "DF1", CoDriverNumber = "", LastRead = DateTime.MinValue,
+                VFlags = VehicleFlag.RemTacho | VehicleFlag.Driver | VehicleFlag.AuthIgnited | VehicleFlag.Power | VehicleFlag.Ignition | VehicleFlag.AnotherFlagset,
+                VSetFlags = VehicleSetFlag.RemTacho | VehicleSetFlag.DigiTacho,
+                VFlags1 = VehicleFlag1.DriverAllowWarning | VehicleFlag1.CoDriverAllowWarning
+            };
             var now = FenveNor.Tacho.NCommands.Vehicle.From(old);
             Assert.Null(now.Name);
             Assert.Equal("HH-AB 1", now.Number);
+            Assert.Equal(new[] { "unit.tacho.online", "tacho.online", "tacho.digital" }, now.features);
+            Assert.Equal(new[] { "auth.onignition", "power", "ignition", "driver.warn", "codriver.warn" }, now.states);
             var back = now.ToOld();
             Assert.Equal("", back.Name);
             Assert.Equal(3u, back.Id);
+            Assert.Equal(old.VFlags, back.VFlags);
+            Assert.Equal(old.VSetFlags, back.VSetFlags);
+            Assert.Equal(old.VFlags1, back.VFlags1);
         }
     }
 

@@ -1,4 +1,3 @@
-extern alias reader;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -12,7 +11,7 @@ using mivevio.reader.api;
 using mivevio.reader.api.App;
 using mivevio.reader.api.Data;
 using mivevio.reader.api.Model;
-using reader::mivevio.reader.pcsc;
+using mivevio.reader.pcsc;
 using nav.namedpipes.wrapper;
 using syrotor.smartcard.api.Smartcard;
 using syrotor.smartcard.api.Smartcard.Monitoring;
@@ -174,6 +173,7 @@ namespace Tests
 
                 peer.Send("login.response", new LoginResponse { state = "ready" });
                 var state = peer.Next("instance.state").data.DeserializeToClass<InstanceState>();
+                Assert.Equal("unknow_state_OnLinePCSCIdle", state.state);
                 var reader = state.readers.Values.Single(r => r.name == "TcpReader");
                 Assert.Equal("cardidle", reader.cardstate);
 
@@ -196,7 +196,7 @@ namespace Tests
         {
             StandIn.Reader("FileReader", true);
             var recorder = new Recorder();
-            var info = new ScReaderInfo("i-FileReader", "i", new reader::PelnoNex.Service.InterCom.ExtReaderList { name = "FileReader" }, recorder);
+            var info = new ScReaderInfo("i-FileReader", "i", new PelnoNex.Service.InterCom.ExtReaderList { name = "FileReader" }, recorder);
             info.UpdateState(new StatusChangeEventArgs("FileReader", SCRState.Unknown, SCRState.Present, new byte[] { 0x3B }));
             Assert.Equal("cardidle", info.readerState.cardstate);
 
@@ -251,7 +251,7 @@ namespace Tests
             server.ClientConnected += c => peer = c;
             server.ClientMessage += (c, m) => { lock (received) received.AddRange(m); };
             server.Start();
-            var client = new reader::mivevio.reader.pcsc.Connections.MivevioLocalClient { Host = new SyrotorServiceCore(), NamedPipe = true };
+            var client = new mivevio.reader.pcsc.Connections.MivevioLocalClient { Host = new SyrotorServiceCore(), NamedPipe = true };
             try
             {
                 client.Start("local");

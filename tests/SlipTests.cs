@@ -41,8 +41,12 @@ namespace Tests
             proxy.Start();
             Internal.ProxySetter.UseProxy = true;
             Internal.ProxySetter.ProxyUrl = "http://127.0.0.1:" + ((System.Net.IPEndPoint)proxy.LocalEndpoint).Port;
+            var systemProxy = System.Net.WebRequest.DefaultWebProxy;
             try
             {
+                // the service sets the proxy for web requests too
+                Internal.ProxySetter.SetProxy();
+                Assert.Equal(new Uri(Internal.ProxySetter.ProxyUrl), System.Net.WebRequest.DefaultWebProxy.GetProxy(new Uri("http://backend.invalid/")));
                 var client = new Client();
                 client.SetBaseAdress("ws://backend.invalid:1/mivevio/");
                 client.SetupConnection();
@@ -55,6 +59,7 @@ namespace Tests
             finally
             {
                 Internal.ProxySetter.UseProxy = false;
+                System.Net.WebRequest.DefaultWebProxy = systemProxy;
                 proxy.Stop();
             }
         }

@@ -40,7 +40,7 @@ namespace PelnoNex
 
         internal static void OnClientConfigUpdate()
         {
-            OnClientConfigUpdateEvent?.Invoke();
+            if (OnClientConfigUpdateEvent != null) OnClientConfigUpdateEvent();
         }
 
         internal static string SettingsFile

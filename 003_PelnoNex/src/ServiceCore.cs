@@ -554,9 +554,9 @@ namespace PelnoNex
 		}
 
 		/// <summary>
-		/// Checks that the directory is writable by writing and deleting a probe file. On success
-		/// DataDirSave keeps the path as given and DataDir gets it with a trailing separator; on
-		/// failure both stay unchanged.
+		/// Creates the directory if needed and checks that it is writable by writing and deleting a
+		/// probe file. On success DataDirSave keeps the path as given and DataDir gets it with a
+		/// trailing separator; on failure both stay unchanged.
 		/// </summary>
 		private bool GetCheckSetDataDict(string p)
 		{

@@ -202,18 +202,15 @@ namespace nav.namedpipes.wrapper
         public int AutoReconnectDelay { get; set; }
 
         /// <summary>
-        /// Connects in the background. With waitForConnection the call returns once the first
-        /// connection is made or has failed.
+        /// Connects in the background; the call does not wait for the connection.
         /// </summary>
         public void Start(bool waitForConnection = false)
         {
             _running = true;
-            var first = new ManualResetEvent(false);
-            new Thread(() => ConnectLoop(first)) { IsBackground = true }.Start();
-            if (waitForConnection) first.WaitOne();
+            new Thread(ConnectLoop) { IsBackground = true }.Start();
         }
 
-        private void ConnectLoop(ManualResetEvent first)
+        private void ConnectLoop()
         {
             while (_running)
             {
@@ -232,13 +229,11 @@ namespace nav.namedpipes.wrapper
                         closed.Set();
                     };
                     _connection = connection;
-                    first.Set();
                     connection.Open();
                     closed.WaitOne();
                 }
                 catch (Exception ex)
                 {
-                    first.Set();
                     if (_running) Error?.Invoke(ex);
                 }
                 if (!AutoReconnect) break;

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace syrotor.smartcard.api.Smartcard.Iso7816
 {
-    public enum IsoCase { Case1 = 0, Case2Short = 1, Case3Short = 2, Case4Short = 3 }
+    public enum IsoCase { Case2Short = 1 }
     public enum InstructionCode : byte { GetData = 0xCA }
 
     public class IsoReader : IDisposable

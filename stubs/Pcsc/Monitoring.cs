@@ -18,9 +18,8 @@ namespace syrotor.smartcard.api.Smartcard.Monitoring
 
     public class StatusChangeEventArgs : EventArgs
     {
-        public StatusChangeEventArgs(string readerName, SCRState lastState, SCRState newState, byte[] atr) { ReaderName = readerName; LastState = lastState; NewState = newState; Atr = atr; }
+        public StatusChangeEventArgs(string readerName, SCRState lastState, SCRState newState, byte[] atr) { ReaderName = readerName; NewState = newState; Atr = atr; }
         public string ReaderName { get; private set; }
-        public SCRState LastState { get; private set; }
         public SCRState NewState { get; private set; }
         public byte[] Atr { get; private set; }
     }

@@ -8,13 +8,13 @@ using syrotor.smartcard.api.Smartcard.Exceptions;
 
 namespace syrotor.smartcard.api.Smartcard
 {
-    public enum SCardScope { User = 0, Terminal = 1, System = 2 }
-    public enum SCardShareMode { Exclusive = 1, Shared = 2, Direct = 3 }
+    public enum SCardScope { System = 2 }
+    public enum SCardShareMode { Shared = 2, Direct = 3 }
     [Flags] public enum SCardProtocol { Unset = 0, T0 = 1, T1 = 2, Any = T0 | T1 }
-    public enum SCardReaderDisposition { Leave = 0, Reset = 1, Unpower = 2, Eject = 3 }
+    public enum SCardReaderDisposition { Leave = 0, Unpower = 2 }
     public enum SCardAttribute { VendorName = 0x10100, VendorIFDType = 0x10101, VendorIFDVersion = 0x10102, VendorIFDSerialNo = 0x10103, DeviceUnit = 0x7FFF0001 }
-    [Flags] public enum SCRState { Unknown = 0x4, Unavailable = 0x8, Empty = 0x10, Present = 0x20, AtrMatch = 0x40, Exclusive = 0x80, InUse = 0x100, Mute = 0x200 }
-    public enum SCardError { Success = 0, InsufficientBuffer, NoService, UnknownReader, NoSmartcard, RemovedCard, ProtocolMismatch, UnsupportedFeature }
+    [Flags] public enum SCRState { Unknown = 0x4, Empty = 0x10, Present = 0x20, AtrMatch = 0x40, InUse = 0x100, Mute = 0x200 }
+    public enum SCardError { InsufficientBuffer = 1, NoService, UnknownReader, NoSmartcard, RemovedCard, UnsupportedFeature }
 
     public interface IContextFactory { ISCardContext Establish(SCardScope scope); }
 

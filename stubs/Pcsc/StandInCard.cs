@@ -4,6 +4,7 @@
 // DF "SMRDT"), length (2 bytes) and content. EF_ICC (0002) and EF_IC (0005) lie in the MF.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 
@@ -14,6 +15,8 @@ namespace syrotor.smartcard.api.Smartcard
         private const string MF = "";
         private readonly Dictionary<string, byte[]> _files = new Dictionary<string, byte[]>();
         private readonly Dictionary<string, byte[]> _signatures = new Dictionary<string, byte[]>();
+        private readonly Dictionary<string, int> _offsets = new Dictionary<string, int>();
+        private readonly byte[] _image;
         private string _df = MF;
         private string _ef;
         private string _hashed;
@@ -23,6 +26,7 @@ namespace syrotor.smartcard.api.Smartcard
         internal StandInCard(string imagePath, byte[] image)
         {
             ImagePath = imagePath;
+            _image = image;
             int p = 0;
             while (p + 5 <= image.Length)
             {
@@ -34,10 +38,10 @@ namespace syrotor.smartcard.api.Smartcard
                     throw new ArgumentException("not a card image: " + imagePath);
                 var content = new byte[length];
                 Array.Copy(image, p, content, 0, length);
-                p += length;
                 string df = (fid == 0x0002 || fid == 0x0005) ? MF : (type < 2 ? "TACHO" : "SMRDT");
-                if (type % 2 == 0) _files[Key(df, fid)] = content;
+                if (type % 2 == 0) { _files[Key(df, fid)] = content; _offsets[Key(df, fid)] = p; }
                 else _signatures[Key(df, fid)] = content;
+                p += length;
             }
         }
 
@@ -108,7 +112,10 @@ namespace syrotor.smartcard.api.Smartcard
                         var file = _files[_ef];
                         int offset = ((p1 & 0x7F) << 8) | p2;
                         if (offset + data.Length > file.Length) return Status(0x6B00);
+                        // Written through to the card image, as a card keeps what is written to it.
                         Array.Copy(data, 0, file, offset, data.Length);
+                        Array.Copy(data, 0, _image, _offsets[_ef] + offset, data.Length);
+                        File.WriteAllBytes(ImagePath, _image);
                         return Status(0x9000);
                     }
                 case 0x2A:

@@ -51,7 +51,7 @@ namespace syrotor.smartcard.api.Smartcard
 
         /// <summary>
         /// The card in the reader, or null. The same card object is kept while its image stays in
-        /// place, so what UPDATE BINARY wrote stays until the card is taken out.
+        /// place.
         /// </summary>
         internal static StandInCard GetCard(string reader)
         {

@@ -44,7 +44,7 @@ namespace PelnoNex.Service
 
         internal static void OnConfigUpdate()
         {
-            OnConfigUpdateEvent?.Invoke();
+            if (OnConfigUpdateEvent != null) OnConfigUpdateEvent();
         }
 
         /// <summary>

@@ -1484,7 +1484,7 @@ namespace PelnoNex.Service
         /// Seconds since 1970-01-01 UTC, as tachograph times are counted; a local time is
         /// converted first. Convert.ToInt32 throws once the count passes Int32.MaxValue.
         /// </summary>
-        internal static int Date2Timestamp(DateTime date2)
+        private int Date2Timestamp(DateTime date2)
         {
             DateTime origin = new DateTime(1970, 1, 1);
             TimeSpan diff = new TimeSpan(date2.ToUniversalTime().Ticks - origin.Ticks);

@@ -12,7 +12,9 @@ using FenveNor;
 using FenveNor.Tacho.Commands;
 using FenveNor.Tacho.NCommands;
 
+using nav.zipi;
 
+using nav.DDD;
 
 using nav.listv;
 

@@ -19,8 +19,7 @@ namespace PelnoNex.UI
         {
             LoadImages(glob_imglist_small, "glob_imglist_small", 16);
             glob_imglist_small.TransparentColor = Color.Transparent;
-            // Naming after the stream is loaded matters: setting ImageStream replaces the image
-            // collection and would drop earlier key names.
+            // Naming after the images are loaded matters: the keys are given by position.
             AppliImageNames(glob_imglist_small);
 
             LoadImages(glob_imglist_large, "glob_imglist_large", 32);
@@ -49,9 +48,9 @@ namespace PelnoNex.UI
         }
 
         /// <summary>
-        /// Keys are assigned by position, so both resource image streams must hold the same icons
-        /// in the same order; a key past the stream's image count throws, and reordering the stream
-        /// silently swaps icons.
+        /// Keys are assigned by position, so the resource images of both lists must hold the same
+        /// icons in the same order; a key past a list's image count throws, and reordering the
+        /// images silently swaps icons.
         /// </summary>
         private static void AppliImageNames(ImageList ilist)
         {

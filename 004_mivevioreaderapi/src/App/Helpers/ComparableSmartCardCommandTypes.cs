@@ -15,7 +15,6 @@ namespace mivevio.reader.api.App.Helpers
         public const string Connect = "CONNECT";
         public const string Disconnect = "DISCONNECT";
         public const string ResetCard = "RESETCARD";
-        public const string CardIdentification = "CARDIDENTIFICATION";
         public const string GetFile = "GETFILE";
         public const string GetSignedFile = "GETSIGNEDFILE";
         public const string UpdateBinary = "UPDATEBINARY";
