@@ -90,7 +90,7 @@ namespace Tests
             Assert.Equal(2, parser.cardUnitClass.ef_application_identification.cardGeneration);
             Assert.True(Directory.Exists(service.DataDir + "data/Archiv/CARD/DF00001234567801"));
             // the download time goes back to the driver card's EF_Card_Download, counted in UTC
-            Func<long> downloadTime = () => { var b = Block(File.ReadAllBytes(Path.Combine(readers, "Driver", "card.ddd")), 0x050E); return (b[0] << 24) | (b[1] << 16) | (b[2] << 8) | b[3]; };
+            Func<long> downloadTime = () => FenveNor.DataConverter.BytesToUInt(Block(File.ReadAllBytes(Path.Combine(readers, "Driver", "card.ddd")), 0x050E));
             StandIn.Wait(() => downloadTime() >= started, 20);
             Assert.InRange(downloadTime(), started, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
