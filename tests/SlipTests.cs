@@ -132,6 +132,7 @@ namespace Tests
                         form.Show();
                         var grid = TrayTests.Private<DataGridView>(form, "cfg_readers");
                         Assert.Equal("Profil 1", grid.Rows[0].Cells[10].FormattedValue);
+                        Assert.Equal("-- Kein Konfigurationsprofil --", grid.Rows[1].Cells[10].FormattedValue);
                         // the second profile is picked for the second reader; the first reader's cell is only looked at
                         grid.CurrentCell = grid.Rows[1].Cells[10];
                         grid.BeginEdit(true);

@@ -138,7 +138,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SourceDataShowsTheCardHolderAndNumber()
+        public void SourceDataShowsTheCardHolderItsNumberAndAVehiclesVin()
         {
             var file = DDDTests.Data("driver_card_g1.ddd");
             var helper = new DDDFileHelper();
@@ -152,6 +152,9 @@ namespace Tests
                 Assert.Equal("KBA Flensburg", rows[id + "cardIdentification.cardIssuingAuthorityName.name"]);
                 Assert.Equal("DF00001234567801", rows[id + "cardIdentification.cardNumber.number"]);
             }
+            file = DDDTests.Data("vehicle_unit_g1.ddd");
+            using (var form = new frm_srcdata("VU", helper.TryGetDDDParser(file), helper.TryGetDDDXML(file), false, true))
+                Assert.Contains(Private<nav.listv.ObjectListView>(form, "fastList").Objects.Cast<frm_srcdata.XiSourceItem>(), r => "WMA06XZZ7NP123456".Equals(r.Value));
         }
 
         /// <summary>

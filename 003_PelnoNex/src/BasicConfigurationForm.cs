@@ -455,10 +455,11 @@ namespace PelnoNex
             }
             else
                 cfg_readers.Rows[e.RowIndex].Cells[4].Style = cfg_readers.DefaultCellStyle;
-            // Mono's combo cell shows its value, the pid: show the profile's name instead.
-            if (cfg_readers.Columns[e.ColumnIndex] is DataGridViewComboBoxColumn && e.Value is string && appInstanzes.ContainsKey((string)e.Value))
+            // Mono's combo cell shows its value, the pid: show the profile's name instead, and for
+            // "" the text of the no-profile choice, the choice table's first row.
+            if (cfg_readers.Columns[e.ColumnIndex] is DataGridViewComboBoxColumn && e.Value is string && ((string)e.Value == "" || appInstanzes.ContainsKey((string)e.Value)))
             {
-                e.Value = appInstanzes[(string)e.Value].name;
+                e.Value = (string)e.Value == "" ? avinstanztableforreader.Rows[0]["instanz"] : appInstanzes[(string)e.Value].name;
                 e.FormattingApplied = true;
             }
         }

@@ -36,14 +36,14 @@ namespace nav.DDD.VehicleUnit
             { "VF6", "Renault Trucks" }, { "VF1", "Renault" }, { "ZCF", "Iveco" }, { "WV1", "Volkswagen" },
             { "WV2", "Volkswagen" }, { "WF0", "Ford" }, { "WMW", "MINI" }, { "VF3", "Peugeot" }, { "VF7", "Citroen" }
         };
-        private readonly string _vin;
-        internal VIN(string vin) { _vin = vin; }
+        internal VIN(string vin) { this.vin = vin; }
+        public string vin { get; private set; }
         public string GetManName()
         {
             string name;
-            return _vin.Length >= 3 && Manufacturers.TryGetValue(_vin.Substring(0, 3).ToUpperInvariant(), out name) ? name : "";
+            return vin.Length >= 3 && Manufacturers.TryGetValue(vin.Substring(0, 3).ToUpperInvariant(), out name) ? name : "";
         }
-        public override string ToString() { return _vin; }
+        public override string ToString() { return vin; }
     }
 
     public class VehicleRegistrationIdentification

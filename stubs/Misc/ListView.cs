@@ -1,8 +1,9 @@
 // Stand-in for the outside list-view library nav.listv: a WinForms ListView that shows model
 // objects, one row each, their values read by property name (AspectName) and an image from the
 // first column's ImageGetter; with sorting by column, a text filter, column visibility and order,
-// and a right-click event that can hand back a menu. Owner drawing and virtual mode are the
-// callers' settings only: the rows are plain ListView items.
+// and a right-click event that can hand back a menu. With OwnerDraw set, each cell is drawn with
+// its own column's image before its text. Virtual mode is the callers' setting only: the rows are
+// plain ListView items.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -154,7 +155,6 @@ namespace nav.listv
         public IModelFilter ModelFilter { get { return _filter; } set { _filter = value; BuildList(); } }
 
         public new bool VirtualMode { get; set; }
-        public new bool OwnerDraw { get; set; }
         public string EmptyListMsg { get; set; }
         public bool UseHotItem { get; set; }
         public Color AlternateRowBackColor { get; set; }
@@ -229,6 +229,30 @@ namespace nav.listv
                 Items.Add(item);
             }
             EndUpdate();
+        }
+
+        protected override void OnDrawColumnHeader(DrawListViewColumnHeaderEventArgs e) { e.DrawDefault = true; }
+
+        protected override void OnDrawItem(DrawListViewItemEventArgs e) { }
+
+        /// <summary>
+        /// A cell: its background, the image its column's ImageGetter gives (an index into
+        /// SmallImageList), then its text. The first cell's bounds may span the row, so they are
+        /// cut to the column's width.
+        /// </summary>
+        protected override void OnDrawSubItem(DrawListViewSubItemEventArgs e)
+        {
+            var bounds = new Rectangle(e.Bounds.X, e.Bounds.Y, e.Header.Width, e.Bounds.Height);
+            e.Graphics.FillRectangle(e.Item.Selected ? SystemBrushes.Highlight : SystemBrushes.Window, bounds);
+            var getter = ((OLVColumn)e.Header).ImageGetter;
+            var image = getter != null ? getter(e.Item.Tag) : null;
+            if (image is int && SmallImageList != null)
+            {
+                SmallImageList.Draw(e.Graphics, bounds.X, bounds.Y + (bounds.Height - SmallImageList.ImageSize.Height) / 2, (int)image);
+                bounds.X += SmallImageList.ImageSize.Width;
+                bounds.Width -= SmallImageList.ImageSize.Width;
+            }
+            TextRenderer.DrawText(e.Graphics, e.SubItem.Text, Font, bounds, e.Item.Selected ? SystemColors.HighlightText : ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine);
         }
 
         public void BeginInit() { _initializing = true; }
