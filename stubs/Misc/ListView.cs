@@ -1,9 +1,9 @@
 // Stand-in for the outside list-view library nav.listv: a WinForms ListView that shows model
 // objects, one row each, their values read by property name (AspectName) and an image from the
-// first column's ImageGetter; with sorting by column, a text filter, column visibility and order,
-// and a right-click event that can hand back a menu. With OwnerDraw set, each cell is drawn with
-// its own column's image before its text. Virtual mode is the callers' setting only: the rows are
-// plain ListView items.
+// first column that has an ImageGetter; with sorting by column, a text filter, column visibility
+// and order, and a right-click event that can hand back a menu. With OwnerDraw set, each cell is
+// drawn with its own column's image before its text. Virtual mode is the callers' setting only:
+// the rows are plain ListView items.
 using System;
 using System.Collections;
 using System.Collections.Generic;
