@@ -1,9 +1,9 @@
 // Stand-in for the outside list-view library nav.listv: a WinForms ListView that shows model
-// objects, one row each, their values read by property name (AspectName) and an image from the
-// first column that has an ImageGetter; with sorting by column, a text filter, column visibility
-// and order, and a right-click event that can hand back a menu. With OwnerDraw set, each cell is
-// drawn with its own column's image before its text. Virtual mode is the callers' setting only:
-// the rows are plain ListView items.
+// objects, one row each, their values read by property name (AspectName); with sorting by column,
+// a text filter, column visibility and order, and a right-click event that can hand back a menu.
+// With OwnerDraw set, as every caller sets it, each cell is drawn with the image its column's
+// ImageGetter gives before its text. Virtual mode is the callers' setting only: the rows are plain
+// ListView items.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -224,8 +224,6 @@ namespace nav.listv
             {
                 var item = new ListViewItem(columns.Count > 0 ? columns[0].GetText(model) : model.ToString()) { Tag = model };
                 for (int i = 1; i < columns.Count; i++) item.SubItems.Add(columns[i].GetText(model));
-                var getter = columns.Select(c => c.ImageGetter).FirstOrDefault(g => g != null);
-                if (getter != null && getter(model) is int) item.ImageIndex = (int)getter(model);
                 Items.Add(item);
             }
             EndUpdate();
