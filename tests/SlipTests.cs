@@ -111,6 +111,15 @@ namespace Tests
                 var states = TrayTests.Private<Dictionary<Control, bool>>(form, "ControlToState");
                 var datadir = TrayTests.Private<TextBox>(form, "t_datadir");
                 Assert.False(states.ContainsKey(datadir) && !states[datadir], "the disabled data folder field blocks saving");
+                // a port clash marks both port fields; mending one of them clears both
+                TrayTests.Private<CheckBox>(form, "cb_remac").Checked = true;
+                TrayTests.Private<CheckBox>(form, "cb_remreaders").Checked = true;
+                var managePort = TrayTests.Private<TextBox>(form, "t_srvport");
+                var readerPort = TrayTests.Private<TextBox>(form, "t_exr_srvport");
+                managePort.Text = readerPort.Text = "15000";
+                Assert.False(states[managePort]);
+                readerPort.Text = "15001";
+                Assert.True(states[managePort], "the management port keeps the clash warning");
             }
         }
         [Fact]

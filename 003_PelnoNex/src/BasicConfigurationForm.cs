@@ -2051,6 +2051,7 @@ namespace PelnoNex
                         if (srvport != rmdport)
                         {
                             SetSuccess(t_exr_srvport);
+                            if (srvport != 0) SetSuccess(t_srvport);
                         }
                         else
                         {
@@ -2143,6 +2144,7 @@ namespace PelnoNex
                         if (srvport != rmdport)
                         {
                             SetSuccess(t_srvport);
+                            if (rmdport != 0) SetSuccess(t_exr_srvport);
                         }
                         else
                         {
