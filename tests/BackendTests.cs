@@ -64,6 +64,20 @@ namespace Tests
         }
 
         [Fact]
+        public void CredentialsChangedWhileConnectedAreUsed()
+        {
+            var client = new PelnoNex.Service.Client();
+            client.SetBaseAdress("ws://127.0.0.1:" + backendPort + "/mivevio/");
+            client.SetCredentials("max@1000", "secret");
+            client.SetupConnection();
+            client.Open();
+            StandIn.Wait(() => BackendSaid.Contains("[login] max@1000"), 20);
+            client.SetCredentials("max@1000", "wrong");
+            StandIn.Wait(() => BackendSaid.Contains("[refused]"), 20);
+            client.Close();
+        }
+
+        [Fact]
         public void QueuedUploadIsStoredAcknowledgedAndRemoved()
         {
             var card = File.ReadAllBytes(DDDTests.Data("driver_card_g1.ddd"));

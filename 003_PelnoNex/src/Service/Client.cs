@@ -241,16 +241,22 @@ namespace PelnoNex.Service
                             // The command and payload are taken before BRCleanUp clears
                             // _baseCommand and _br.
                             TransferConainter tx = new TransferConainter((CommandCode)this._baseCommand, this._br);
+                            byte[] rest = this._rd;
                             BRCleanUp();
+                            this._rd = rest;
                             processCommand(tx);
                             if (this._rd != null && this._rd.Length > 0)
                             {
                                 while (this._rd != null && this._rd.Length > 0)
                                 {
-                                    if (HandleBinaryReader(this._rd))
+                                    byte[] next = this._rd;
+                                    this._rd = null;
+                                    if (HandleBinaryReader(next))
                                     {
                                         tx = new TransferConainter((CommandCode)this._baseCommand, this._br);
+                                        rest = this._rd;
                                         BRCleanUp();
+                                        this._rd = rest;
                                         processCommand(tx);
                                     }
                                     else break;
@@ -730,7 +736,7 @@ namespace PelnoNex.Service
                 this.Password = Password;
                 if (connection != null)
                 {
-                    connection.SetCredentials(this.Username, this.Password, true);
+                    SetupConnection(this._LastIsTestMode);
                     if (isOpen) Open();
                 }
             }
