@@ -199,50 +199,49 @@ namespace PelnoNex.Service.Connections
 
         internal void FireFrames(String handler, Boolean namedpipe)
         {
-            if (!String.IsNullOrWhiteSpace(handler))
+            ReaderConTrameDataHandler frameHandler;
+            lock (_FrameHandlers)
             {
-                if (_FrameHandlers.ContainsKey(handler))
-                {
-                    _FrameHandlers[handler].FireFrames(handler, namedpipe,this);
-                }
+                _FrameHandlers.TryGetValue(!String.IsNullOrWhiteSpace(handler) ? handler : "*", out frameHandler);
             }
-            else
+            if (frameHandler != null)
             {
-                if (_FrameHandlers.ContainsKey("*"))
-                {
-                    _FrameHandlers["*"].FireFrames(handler, namedpipe, this);
-                }
+                frameHandler.FireFrames(handler, namedpipe, this);
             }
         }
 
         /// <summary>
-        /// Creates the assembler for the handler the first time data arrives. The ContainsKey check
-        /// runs outside the lock.
+        /// Creates the assembler for the handler the first time data arrives. The lookup and creation
+        /// run inside the lock.
         /// </summary>
         internal Boolean HandleIncomingData(byte[] message, String handler, Boolean namedpipe)
         {
             if (!String.IsNullOrWhiteSpace(handler))
             {
-                if (!_FrameHandlers.ContainsKey(handler))
+                ReaderConTrameDataHandler frameHandler;
+                lock (_FrameHandlers)
                 {
-                    lock (_FrameHandlers)
+                    if (!_FrameHandlers.TryGetValue(handler, out frameHandler))
                     {
-                        _FrameHandlers[handler] = new ReaderConTrameDataHandler();
+                        frameHandler = new ReaderConTrameDataHandler();
+                        _FrameHandlers[handler] = frameHandler;
                     }
                 }
-                return (_FrameHandlers[handler].HandleIncomingData(message, handler, namedpipe));
+                return (frameHandler.HandleIncomingData(message, handler, namedpipe));
             }
             else
             {
-                if (!_FrameHandlers.ContainsKey("*"))
+                ReaderConTrameDataHandler sharedHandler;
+                lock (_FrameHandlers)
                 {
-                    lock (_FrameHandlers)
+                    if (!_FrameHandlers.TryGetValue("*", out sharedHandler))
                     {
-                        _FrameHandlers["*"] = new ReaderConTrameDataHandler();
+                        sharedHandler = new ReaderConTrameDataHandler();
+                        _FrameHandlers["*"] = sharedHandler;
                     }
                 }
                 // A blank handler is passed on as "*".
-                return (_FrameHandlers["*"].HandleIncomingData(message, "*", namedpipe));
+                return (sharedHandler.HandleIncomingData(message, "*", namedpipe));
             }
         }
     }
