@@ -26,10 +26,10 @@ namespace PelnoNex.Service.Connections
 		{
 			base.Start(host, port);
 
-			// Builtin users may read, write and create pipe instances; creator owner and local
+			// Builtin users may read and write; creator owner and local
 			// system get full control.
 			PipeSecurity ps = new PipeSecurity();
-			ps.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null), PipeAccessRights.ReadWrite | PipeAccessRights.CreateNewInstance, System.Security.AccessControl.AccessControlType.Allow));
+			ps.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null), PipeAccessRights.ReadWrite, System.Security.AccessControl.AccessControlType.Allow));
 			ps.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.CreatorOwnerSid, null), PipeAccessRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
 			ps.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null), PipeAccessRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
 
