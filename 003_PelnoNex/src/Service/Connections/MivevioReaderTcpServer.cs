@@ -262,9 +262,12 @@ namespace PelnoNex.Service.Connections
 		/// </summary>
 		internal override bool CloseConnection(string handler = null)
 		{
-			if (!string.IsNullOrEmpty(handler) && _clients.ContainsKey(handler))
+			lock (_syncRoot)
 			{
-				_clients[handler].Close();
+				if (!string.IsNullOrEmpty(handler) && _clients.ContainsKey(handler))
+				{
+					_clients[handler].Close();
+				}
 			}
 			return false;
 		}
@@ -288,29 +291,44 @@ namespace PelnoNex.Service.Connections
 				base.SendData(data, handler);
 				if (!string.IsNullOrEmpty(handler))
 				{
-					if (_clients.ContainsKey(handler))
+					ClientContext ctx;
+					lock (_syncRoot)
+					{
+						_clients.TryGetValue(handler, out ctx);
+					}
+					if (ctx != null)
 					{
 						if (UseSendQuery)
 						{
-							return _clients[handler].AddData(data);
+							return ctx.AddData(data);
 						}
-						return _clients[handler].WriteData(data);
+						return ctx.WriteData(data);
 					}
 				}
 				else
 				{
 					// Keys are copied because worker threads may remove clients during the loop.
-					foreach (var hnd in _clients.Keys.ToArray())
+					string[] keys;
+					lock (_syncRoot)
 					{
-						if (_clients.ContainsKey(hnd))
+						keys = _clients.Keys.ToArray();
+					}
+					foreach (var hnd in keys)
+					{
+						ClientContext ctx;
+						lock (_syncRoot)
+						{
+							_clients.TryGetValue(hnd, out ctx);
+						}
+						if (ctx != null)
 						{
 							if (UseSendQuery)
 							{
-								_clients[hnd].AddData(data);
+								ctx.AddData(data);
 							}
 							else
 							{
-								_clients[hnd].WriteData(data);
+								ctx.WriteData(data);
 							}
 						}
 					}
@@ -357,23 +375,33 @@ namespace PelnoNex.Service.Connections
 			{
 				if (!Internal.ThreadsActive || !_Running) break;
 				// Copied so the list can be edited while iterating over it.
-				foreach (string hnd in t2handlers[cthid].ToArray())
+				string[] thandlers;
+				lock (t2handlers)
 				{
-					if (_clients.ContainsKey(hnd))
+					thandlers = t2handlers[cthid].ToArray();
+				}
+				foreach (string hnd in thandlers)
+				{
+					ClientContext ctx;
+					lock (_syncRoot)
+					{
+						_clients.TryGetValue(hnd, out ctx);
+					}
+					if (ctx != null)
 					{
 						bool sockclose = false;
-						if (!_clients[hnd].RemClose)
+						if (!ctx.RemClose)
 						{
 							if (UseSendQuery)
 							{
 								try
 								{
-									while (_clients[hnd].SENDQUERY.Count > 0)
+									while (ctx.SENDQUERY.Count > 0)
 									{
-										var scq = _clients[hnd].SENDQUERY.Dequeue();
-										if (!_clients[hnd].RemClose)
+										var scq = ctx.SENDQUERY.Dequeue();
+										if (!ctx.RemClose)
 										{
-											_clients[hnd].WriteData(scq);
+											ctx.WriteData(scq);
 										}
 									}
 								}
@@ -385,7 +413,7 @@ namespace PelnoNex.Service.Connections
 
 							try
 							{
-								var receivedata = _clients[hnd].ReadData();
+								var receivedata = ctx.ReadData();
 								if (receivedata.Length > 0)
 								{
 									if (HandleIncomingData(receivedata, hnd, false))
@@ -395,18 +423,18 @@ namespace PelnoNex.Service.Connections
 								}
 								// Keep-alive only runs once the client has sent data at least
 								// once.
-								if (_clients[hnd].lastData != DateTime.MinValue)
+								if (ctx.lastData != DateTime.MinValue)
 								{
-									if (_clients[hnd].HandleKeepAlive())
+									if (ctx.HandleKeepAlive())
 									{
 										Event ev = new Event()
 										{
 											@event = "ping.reader"
 										};
-										_clients[hnd].WriteData(Transferdata.BuildFrame(GetEventData(ev)));
+										ctx.WriteData(Transferdata.BuildFrame(GetEventData(ev)));
 									}
 
-									if (_clients[hnd].RemClose)
+									if (ctx.RemClose)
 									{
 										sockclose = true;
 									}
@@ -425,15 +453,15 @@ namespace PelnoNex.Service.Connections
 
 						// A client is dropped when marked for closing, when it threw, or when the
 						// peer has gone.
-						if (sockclose || !_clients[hnd].SockConect)
+						if (sockclose || !ctx.SockConect)
 						{
-							if (_clients[hnd].SockConect)
+							if (ctx.SockConect)
 							{
 								try
 								{
 									// An empty send is tried only while the socket still looks
 									// connected; any failure is ignored.
-									_clients[hnd].WriteData(new byte[0]);
+									ctx.WriteData(new byte[0]);
 								}
 								catch
 								{
@@ -441,14 +469,20 @@ namespace PelnoNex.Service.Connections
 							}
 							try
 							{
-								_clients[hnd].SetSocketClose();
+								ctx.SetSocketClose();
 							}
 							catch
 							{
 							}
-							_clients.Remove(hnd);
-							t2handlers[cthid].Remove(hnd);
-							_handlersOverview.Remove(hnd);
+							lock (_syncRoot)
+							{
+								_clients.Remove(hnd);
+								_handlersOverview.Remove(hnd);
+							}
+							lock (t2handlers)
+							{
+								t2handlers[cthid].Remove(hnd);
+							}
 							OnReaderDisconnect(hnd, false);
 						}
 						else
@@ -457,12 +491,12 @@ namespace PelnoNex.Service.Connections
 							{
 								try
 								{
-									while (_clients[hnd].SENDQUERY.Count > 0)
+									while (ctx.SENDQUERY.Count > 0)
 									{
-										var scq = _clients[hnd].SENDQUERY.Dequeue();
-										if (!_clients[hnd].RemClose)
+										var scq = ctx.SENDQUERY.Dequeue();
+										if (!ctx.RemClose)
 										{
-											_clients[hnd].WriteData(scq);
+											ctx.WriteData(scq);
 										}
 									}
 								}
@@ -507,23 +541,26 @@ namespace PelnoNex.Service.Connections
 					// The handler is the current UTC tick count; on a clash a "-0", "-1" … suffix
 					// is added until unused.
 					string hnd = DateTime.UtcNow.Ticks.ToString() ?? "";
-					if (_handlersOverview.Contains(hnd))
+					lock (_syncRoot)
 					{
-						string newhnd = hnd;
-						int x = 0;
-						do
+						if (_handlersOverview.Contains(hnd))
 						{
-							newhnd = hnd + "-" + x.ToString();
-							if (!_handlersOverview.Contains(newhnd))
+							string newhnd = hnd;
+							int x = 0;
+							do
 							{
-								hnd = newhnd;
-								break;
-							}
-							x++;
-						} while (_Running);
+								newhnd = hnd + "-" + x.ToString();
+								if (!_handlersOverview.Contains(newhnd))
+								{
+									hnd = newhnd;
+									break;
+								}
+								x++;
+							} while (_Running);
+						}
+						_handlersOverview.Add(hnd);
+						_clients[hnd] = new ClientContext(hnd, client);
 					}
-					_handlersOverview.Add(hnd);
-					_clients[hnd] = new ClientContext(hnd, client);
 
 					OnReaderConnect(hnd, false);
 
