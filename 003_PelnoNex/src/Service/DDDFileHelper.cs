@@ -740,6 +740,10 @@ namespace PelnoNex.Service
                         }
                     }
                 }
+                if (DX == DateTime.MinValue)
+                {
+                    DM = DateTime.MinValue;
+                }
                 // Fallback order for vehicle units when the name gave nothing: the unit's current
                 // time, then the latest activity moment, then the creation time.
                 if (upf.File.ReadoutTime == DateTime.MinValue)
@@ -1306,6 +1310,10 @@ namespace PelnoNex.Service
                                 }
                             }
                         }
+                    }
+                    if (ReturnItem.LastData == DateTime.MinValue)
+                    {
+                        ReturnItem.FirstData = DateTime.MinValue;
                     }
                     if (ReturnItem.ReadoutTime == DateTime.MinValue)
                     {
