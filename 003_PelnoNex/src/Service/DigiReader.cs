@@ -127,11 +127,15 @@ namespace PelnoNex.Service
                                     // suche nur am Download ordner langsamer
                                     foreach (string drD in (ViableDir))
                                     {
+                                        try
+                                        {
                                         // The DigiDown subfolders are taken whole, while the
                                         // download folder yields only *.DDD files.
                                         foreach (string DigiFile in (VDOSD ? Directory.GetFiles(drD, "*.DDD") : Directory.GetFiles(drD)))
                                         {
                                             if (Internal.ThreadsActive == false || Aktiv == false) { break; }
+                                            try
+                                            {
                                             FileInfo fil = new FileInfo(DigiFile);
 
 
@@ -208,7 +212,13 @@ namespace PelnoNex.Service
 
                                                 }
                                             }
+                                            }
+                                            catch (IOException) { }
+                                            catch (UnauthorizedAccessException) { }
                                         }
+                                        }
+                                        catch (IOException) { }
+                                        catch (UnauthorizedAccessException) { }
                                     }
 
                                    if (OnDigiDeviceState != null) { OnDigiDeviceState(st, "end"); }
