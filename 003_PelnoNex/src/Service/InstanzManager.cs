@@ -51,7 +51,8 @@ namespace PelnoNex.Service
                     {
                         try
                         {
-                            SmartCardCommandData ds = sccommanderData[ThreadHandler].Dequeue();
+                            SmartCardCommandData ds;
+                            lock (sccommanderData[ThreadHandler]) ds = sccommanderData[ThreadHandler].Dequeue();
                             if (ds != null && (!string.IsNullOrWhiteSpace(ds.readerindex)) && SmartCards.ContainsKey(ds.readerindex))
                             {
                                 string endpoint = (!string.IsNullOrWhiteSpace(ds.readerhandler)) ? ds.readerhandler : SmartCards[ds.readerindex].LinkedEndpoint;
@@ -73,7 +74,7 @@ namespace PelnoNex.Service
         }
         internal void DirectAddScCommand(int ThreadHandler, SmartCardCommandData data)
         {
-            sccommanderData[ThreadHandler].Enqueue(data);
+            lock (sccommanderData[ThreadHandler]) sccommanderData[ThreadHandler].Enqueue(data);
         }
         internal bool CheckReaderExists(string ReaderIndex)
         {
@@ -116,12 +117,12 @@ namespace PelnoNex.Service
                         }
                         else
                         {
-                            sccommanderData[readerHandler].Enqueue(new SmartCardCommandData() { readerindex = readerindex, readerhandler = overwritereaderhandler, command = command });
+                            lock (sccommanderData[readerHandler]) sccommanderData[readerHandler].Enqueue(new SmartCardCommandData() { readerindex = readerindex, readerhandler = overwritereaderhandler, command = command });
                         }
                     }
                     else
                     {
-                        sccommanderData[readerHandler].Enqueue(new SmartCardCommandData() { readerindex = readerindex, readerhandler = overwritereaderhandler, command = command });
+                        lock (sccommanderData[readerHandler]) sccommanderData[readerHandler].Enqueue(new SmartCardCommandData() { readerindex = readerindex, readerhandler = overwritereaderhandler, command = command });
                     }
                 }
                 else
@@ -1531,13 +1532,21 @@ namespace PelnoNex.Service
 
         private void UpdateCfgWarnungs()
         {
-            if (LastReportWarnings != CfgWarnList.Count)
+            string sig = GetWarningsSignature();
+            if (LastReportWarnings != CfgWarnList.Count || sig != LastReportWarningsSig)
             {
                 iSendDataToProfil(null, CfgWarnList);
                 LastReportWarnings = CfgWarnList.Count;
+                LastReportWarningsSig = sig;
             }
         }
         private int LastReportWarnings = 0;
+        private string LastReportWarningsSig = "";
+        private string GetWarningsSignature()
+        {
+            return string.Join("|", CfgWarnList.Select(w => w.Key + ":" + w.Value.before + ":" + w.Value.untranslated + ":" + w.Value.parm1 + ":" + w.Value.after + ":" +
+                (w.Value.entrys == null ? "" : string.Join(",", w.Value.entrys.Select(x => x.before + ":" + x.untranslated + ":" + x.parm1 + ":" + x.after)))));
+        }
 
         internal byte[] iHandleEditConfigItem(JsonData.MivevioConfig Data, string Client, bool LocalServer)
         {
