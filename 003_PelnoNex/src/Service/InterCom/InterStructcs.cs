@@ -489,7 +489,7 @@ namespace PelnoNex.Service.InterCom
                 this._IsFile = false;
                 this._sparms[0] = DIRINFO.Name;
                 this._dparms[0] = DIRINFO.CreationTimeUtc;
-                this._dparms[1] = DIRINFO.LastAccessTimeUtc;
+                this._dparms[1] = DIRINFO.LastWriteTimeUtc;
                 this._sparms[2] = DIRINFO.FullName;
             }
 
@@ -500,7 +500,7 @@ namespace PelnoNex.Service.InterCom
                 this._sparms[1] = DIRINFO.Extension;
                 this._Length = DIRINFO.Length;
                 this._dparms[0] = DIRINFO.CreationTimeUtc;
-                this._dparms[1] = DIRINFO.LastAccessTimeUtc;
+                this._dparms[1] = DIRINFO.LastWriteTimeUtc;
                 this._sparms[2] = DIRINFO.FullName;
             }
             public Int64 Length
