@@ -30,6 +30,7 @@ namespace PelnoNex.Service.InterCom
         private uint _bsl = 0;
 
         private int _baseCommand = 0;
+        private readonly object _brLock = new object();
 
         internal void Start(string PipeName = null)
         {
@@ -37,7 +38,7 @@ namespace PelnoNex.Service.InterCom
                 PipeName = "NavService" + Program.SERVICE_NAME;
             BRCleanUp();
             var ps = new System.IO.Pipes.PipeSecurity();
-            ps.AddAccessRule(new System.IO.Pipes.PipeAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.BuiltinUsersSid, null), System.IO.Pipes.PipeAccessRights.ReadWrite | System.IO.Pipes.PipeAccessRights.CreateNewInstance, System.Security.AccessControl.AccessControlType.Allow));
+            ps.AddAccessRule(new System.IO.Pipes.PipeAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.BuiltinUsersSid, null), System.IO.Pipes.PipeAccessRights.ReadWrite, System.Security.AccessControl.AccessControlType.Allow));
             ps.AddAccessRule(new System.IO.Pipes.PipeAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.CreatorOwnerSid, null), System.IO.Pipes.PipeAccessRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
             ps.AddAccessRule(new System.IO.Pipes.PipeAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.LocalSystemSid, null), System.IO.Pipes.PipeAccessRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
 
@@ -50,12 +51,15 @@ namespace PelnoNex.Service.InterCom
 
 
 
+                    lock (_brLock)
                     if (HandleBinaryReader(message))
                     {
 
 
                     TransferConainter tc = new TransferConainter((FenveNor.Tacho.CommandCode)_baseCommand, _br);
+                        byte[] rest = _rd;
                         BRCleanUp();
+                        _rd = rest;
                     byte[] msg = Host.processInterComCommand(tc, client.Name, true);
                         if (msg != null && msg.Length > 0)
                         {
@@ -65,10 +69,14 @@ namespace PelnoNex.Service.InterCom
                         { 
                             do
                             {
-                                if (HandleBinaryReader(_rd))
+                                byte[] pending = _rd;
+                                _rd = null;
+                                if (HandleBinaryReader(pending))
                                 {
                                 TransferConainter _tc = new TransferConainter((FenveNor.Tacho.CommandCode)_baseCommand, _br);
+                                    byte[] _rest = _rd;
                                     BRCleanUp();
+                                    _rd = _rest;
                                 byte[] _msg = Host.processInterComCommand(_tc, client.Name, true);
                                     if (_msg != null && _msg.Length > 0)
                                     {
