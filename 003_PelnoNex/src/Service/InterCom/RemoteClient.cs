@@ -39,7 +39,7 @@ namespace PelnoNex.Service.InterCom
 
         private void _client_OnOpen(object sender, EventArgs e)
         {
-            IsConnected = false;
+            IsConnected = true;
         }
 
         private void AddLine(string p)
@@ -70,6 +70,7 @@ namespace PelnoNex.Service.InterCom
                 {
 
                     TransferConainter tc = new TransferConainter((FenveNor.Tacho.CommandCode)_baseCommand, _br);
+                    byte[] rest = _rd;
                     BRCleanUp();
 
                     if (ClientInternal.ClientInterpretor != null)
@@ -79,14 +80,15 @@ namespace PelnoNex.Service.InterCom
                         {
                             _client.Send(msg);
                         }
-                        if (_rd != null && _rd.Length > 0)
+                        if (rest != null && rest.Length > 0)
                         {
                             do
                             {
-                                if (HandleBinaryReader(_rd))
+                                if (HandleBinaryReader(rest))
                                 {
 
                                     TransferConainter _tc = new TransferConainter((FenveNor.Tacho.CommandCode)_baseCommand, _br);
+                                    rest = _rd;
                                     BRCleanUp();
                                     byte[] _msg = ClientInternal.ClientInterpretor.processCommand(_tc, ConnectionIndex);
                                     if (_msg != null && _msg.Length > 0)
@@ -97,7 +99,7 @@ namespace PelnoNex.Service.InterCom
                                 }
                                 else
                                     break;
-                            } while (_rd != null && _rd.Length > 0);
+                            } while (rest != null && rest.Length > 0);
                         }
                     }
                 }
