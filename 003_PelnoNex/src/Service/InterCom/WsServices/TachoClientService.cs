@@ -150,17 +150,19 @@ namespace PelnoNex.Service.InterCom.WsServices
                 if (HandleBinaryReader(e.RawData))
                 {
                     TransferConainter t = new TransferConainter((FenveNor.Tacho.CommandCode)_baseCommand, _br);
+                    byte[] rest = _rd;
                     BRCleanUp(); 
 
                     byte[] f = RemoteServer.Host.processInterComCommand(t, ID, false);
                     if (f != null && f.Length > 0) { SendData(f); }
-                    if (_rd != null && _rd.Length > 0)
+                    if (rest != null && rest.Length > 0)
                     {
                         do
                         {
-                            if (HandleBinaryReader(_rd))
+                            if (HandleBinaryReader(rest))
                             {
                                 t = new TransferConainter((FenveNor.Tacho.CommandCode)_baseCommand, _br);
+                                rest = _rd;
                                 BRCleanUp();
                                 f = RemoteServer.Host.processInterComCommand(t, ID, false);
                                 if (f != null && f.Length > 0) { SendData(f); }
@@ -169,7 +171,7 @@ namespace PelnoNex.Service.InterCom.WsServices
                             {
                                 break;
                             }
-                        } while (_rd != null && _rd.Length > 0);
+                        } while (rest != null && rest.Length > 0);
                     }
 
                 }
