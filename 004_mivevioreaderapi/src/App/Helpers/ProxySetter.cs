@@ -37,7 +37,8 @@ namespace mivevio.reader.api.App.Helpers
 
         private void ConfigureProxySettings()
         {
-            // An empty ProxyUrl leaves CustomProxy as an earlier call set it, or null.
+            // An empty ProxyUrl leaves CustomProxy null.
+            CustomProxy = null;
             if (!string.IsNullOrEmpty(ProxyUrl)) {
                 CustomProxy = new WebProxy(ProxyUrl);
                 // Explicit credentials need both user and password. Otherwise the current Windows
