@@ -44,7 +44,19 @@ namespace PelnoNex.Service
         {
             var idx = (int)ar.AsyncState;
             var ip = new IPEndPoint(IPAddress.Any, idx);
-            byte[] bytes = udp[idx].EndReceive(ar, ref ip);
+            byte[] bytes;
+            try
+            {
+                bytes = udp[idx].EndReceive(ar, ref ip);
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
+            catch (SocketException)
+            {
+                return;
+            }
             string message = System.Text.Encoding.ASCII.GetString(bytes);
 
             if (message.StartsWith("#NORVEZO#"))
