@@ -488,7 +488,7 @@ namespace PelnoNex.Service
                     if (!_firststateproduced) _firststateproduced = true;
                 }
             }
-            else
+            else if (readerState != null)
             {
                 mReaderState.atr = readerState.atr;
                 mReaderState.cardstate = readerState.cardstate;
