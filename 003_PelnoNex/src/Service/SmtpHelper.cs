@@ -53,9 +53,20 @@ namespace PelnoNex.Service
         /// </summary>
         private static bool CheckResponse(Socket socket, int expectedCode)
         {
+            const int responseTimeoutMs = 30000;
+            int waitedMs = 0;
             while (socket.Available == 0)
             {
+                if (socket.Poll(0, SelectMode.SelectRead) && socket.Available == 0)
+                {
+                    throw new SocketException((int)SocketError.ConnectionReset);
+                }
+                if (waitedMs >= responseTimeoutMs)
+                {
+                    throw new SocketException((int)SocketError.TimedOut);
+                }
                 Thread.Sleep(100);
+                waitedMs += 100;
             }
             byte[] buffer = new byte[0x400];
             socket.Receive(buffer, 0, socket.Available, SocketFlags.None);
