@@ -102,9 +102,14 @@ namespace Tests
             File.Copy(DDDTests.Data("driver_card_g1.ddd"), import + "import.ddd");
             // the importer takes files that have rested for 20 seconds
             File.SetLastWriteTime(import + "import.ddd", DateTime.Now.AddMinutes(-5));
+            // an archive that is no zip file goes to the error folder
+            File.WriteAllText(import + "broken.zip", "no archive");
+            File.SetLastWriteTime(import + "broken.zip", DateTime.Now.AddMinutes(-5));
             StartService();
             StandIn.Wait(() => File.Exists(import + "finish/import.ddd"), 60);
             Assert.Contains("consumer_import", BackendSaid);
+            StandIn.Wait(() => File.Exists(import + "error/broken.zip"), 30);
+            Assert.False(File.Exists(import + "finish/broken.zip"));
         }
     }
 }

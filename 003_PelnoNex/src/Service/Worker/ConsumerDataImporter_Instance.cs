@@ -105,19 +105,30 @@ namespace PelnoNex.Service.Worker
         /// </summary>
         public void CommandState(String pid, NCommands.CommandState Data)
         {
-            if(Data.state=="finish")
+            lock (_LastFileSended)
             {
-                if (!_LastFileSended.Contains(Data.reference))
+                if(Data.state=="finish")
                 {
-                    _LastFileSended.Add(Data.reference);
+                    if (!_LastFileSended.Contains(Data.reference))
+                    {
+                        _LastFileSended.Add(Data.reference);
+                    }
+                }
+                else
+                {
+                    if (!_LastFileNotSended.Contains(Data.reference))
+                    {
+                        _LastFileNotSended.Add(Data.reference);
+                    }
                 }
             }
-            else
+        }
+
+        private String[] SnapshotList(List<String> list)
+        {
+            lock (_LastFileSended)
             {
-                if (!_LastFileNotSended.Contains(Data.reference))
-                {
-                    _LastFileNotSended.Add(Data.reference);
-                }
+                return list.ToArray();
             }
         }
 
@@ -448,7 +459,7 @@ namespace PelnoNex.Service.Worker
         {
             if (_LastFileSended.Count > 0)
             {
-                foreach (String filename in _LastFileSended.ToArray())
+                foreach (String filename in SnapshotList(_LastFileSended))
                 {
                     // The keys are snapshotted with ToArray because ProduceUploadResult removes
                     // entries from these lists while they are being iterated.
@@ -457,7 +468,7 @@ namespace PelnoNex.Service.Worker
             }
             if (_LastFileNotSended.Count > 0)
             {
-                foreach (String filename in _LastFileNotSended.ToArray())
+                foreach (String filename in SnapshotList(_LastFileNotSended))
                 {
                     ProduceUploadResult(filename, false, basefoldername, errorfoldername, finishfoldername);
                 }
@@ -515,13 +526,16 @@ namespace PelnoNex.Service.Worker
                 {
                     _LastFileSendData.Remove(File);
                 }
-                if (_LastFileSended.Contains(File))
+                lock (_LastFileSended)
                 {
-                    _LastFileSended.Remove(File);
-                }
-                if (_LastFileNotSended.Contains(File))
-                {
-                    _LastFileNotSended.Remove(File);
+                    if (_LastFileSended.Contains(File))
+                    {
+                        _LastFileSended.Remove(File);
+                    }
+                    if (_LastFileNotSended.Contains(File))
+                    {
+                        _LastFileNotSended.Remove(File);
+                    }
                 }
             }
         }
@@ -813,12 +827,21 @@ namespace PelnoNex.Service.Worker
 
 
 
-                                        directorycreated = true;
+                                        directorycreated = !ErrCounts.ContainsKey(filename) || ErrCounts[filename] < 1000;
 
                                     }
                                     catch (Exception ex)
                                     {
                                         Internal.LogErrorMessage(logprefix + "|extract " + filename + " error", ex, true);
+                                        directorycreated = false;
+                                        if (!ErrCounts.ContainsKey(filename))
+                                        {
+                                            ErrCounts[filename] = 1;
+                                        }
+                                        else
+                                        {
+                                            ErrCounts[filename] = ErrCounts[filename] + 1;
+                                        }
                                     }
                                     if (directorycreated)
                                     {
