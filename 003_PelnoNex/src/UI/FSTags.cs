@@ -45,7 +45,7 @@ namespace PelnoNex.UI {
                 this.Invoke(d, new object[] { obj });
             }
             else {
-                Vehicle fs = (Vehicle)obj;
+                Assistant fs = (Assistant)obj;
                 try {
                     this.Cursor = Cursors.WaitCursor;
                     Assistant del_a = new Assistant();
