@@ -14,6 +14,7 @@ public class frm_srcdata : Form {
     bool TabAv = false;
     bool XmlDocIsSet = false;
     System.Xml.XmlDocument XmlSDDoc;
+    private List<object> xsPath = new List<object>();
     private System.ComponentModel.IContainer components = null;
     private nav.listv.FastObjectListView fastList;
     private nav.listv.OLVColumn olvColumn1;
@@ -74,6 +75,10 @@ public class frm_srcdata : Form {
 
         Type objType = null;
         if (objectA != null) {
+            if (xsPath.Any(o => ReferenceEquals(o, objectA))) {
+                return results;
+            }
+            xsPath.Add(objectA);
             objType = objectA.GetType();
             foreach (var prop in objType.GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)
                 .Where(p => p.CanRead)) {
@@ -113,6 +118,7 @@ public class frm_srcdata : Form {
                 }
             }
 
+            xsPath.RemoveAt(xsPath.Count - 1);
         } else {
             if (objectA != null) {
                 objType = objectA.GetType();
@@ -312,7 +318,7 @@ public class frm_srcdata : Form {
         // visibility. This is reached only when XmlAv is true, so XmlSDDoc is set.
         if (!this.XmlDocIsSet) {
             this.XmlDocIsSet = true;
-            this.xmlwb.DocumentText = this.XmlSDDoc.OuterXml;
+            this.xmlwb.DocumentText = "<pre style=\"white-space:pre-wrap\">" + System.Net.WebUtility.HtmlEncode(this.XmlSDDoc.OuterXml) + "</pre>";
         }
         // The filter applies only to the table, so it is disabled in the XML view.
         this.p_fastfilter.Enabled = false;
