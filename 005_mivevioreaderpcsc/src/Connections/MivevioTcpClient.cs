@@ -45,6 +45,7 @@ namespace mivevio.reader.pcsc.Connections
 			// about 3 s after a failure.
 			AutoReconnectDelay = 2000;
 			_FirstTryToConnect = true;
+			_closedExplicitly = false;
 			OverwatchThread = new Thread(Overwatch) { IsBackground = true };
 			OverwatchThread.Start();
 		}
@@ -81,7 +82,9 @@ namespace mivevio.reader.pcsc.Connections
 					else {
 						if (AutoReconnect && !_closedExplicitly) {
 							Thread.Sleep(AutoReconnectDelay);
-							Connect(_host, _port);
+							if (!_closedExplicitly) {
+								Connect(_host, _port);
+							}
 						}
 					}
 				}
