@@ -426,7 +426,8 @@ namespace mivevio.reader.pcsc
                      
                     syrotor_service_core.DoOnStart(args);
 
-                    while (!(Console.ReadLine() == "exit"));
+                    string consoleline;
+                    while ((consoleline = Console.ReadLine()) != "exit") { if (consoleline == null) Thread.Sleep(Timeout.Infinite); }
 
                     syrotor_service_core.DoOnStop();
                 }
@@ -459,7 +460,8 @@ namespace mivevio.reader.pcsc
                         }
                         else
                         {
-                            while (!(Console.ReadLine() == "exit"));
+                            string consoleline;
+                            while ((consoleline = Console.ReadLine()) != "exit") { if (consoleline == null) Thread.Sleep(Timeout.Infinite); }
                         }
 
                         syrotor_service_core.DoOnStop();
