@@ -598,8 +598,9 @@ namespace mivevio.reader.pcsc
                                 }
                             }
                         }
-                        catch (Exception) 
+                        catch (Exception exc) 
                         { 
+                            command.error = exc.Message;
                         }
                     }
                     else command.error = "nocard";
@@ -802,12 +803,12 @@ namespace mivevio.reader.pcsc
                                             if (response.StatusWord == 0x9000)
                                             {
                                                 // A response filling the full 256 + 2 bytes means
-                                                // the file may continue. Reading goes on at offsets
-                                                // 256, 512 and so on, until a shorter answer or an
-                                                // error status ends it.
+                                                // the file may continue. Reading goes on at the start
+                                                // offset plus 256, 512 and so on, until a shorter
+                                                // answer or an error status ends it.
                                                 if (rawanswer == 256 + 2)
                                                 {
-                                                    int new_offset = 256;
+                                                    int new_offset = offset + 256;
                                                     byte[] receiveddata = response.GetData();
                                                     while (true)
                                                     {
