@@ -171,7 +171,10 @@ namespace mivevio.reader.pcsc
                         // for this reader when it was added, so all commands for one reader run in
                         // arrival order on a single thread. finalized stays false, and the reply
                         // reaches the client later through Host.SendReaderEvent.
-                        commanderData[handler].Enqueue(new SmartCardCommandData() { sendtonamedpipe = tonamedpipe, command = command, ov_requestdata=ov_requestdata});
+                        lock (commanderData[handler])
+                        {
+                            commanderData[handler].Enqueue(new SmartCardCommandData() { sendtonamedpipe = tonamedpipe, command = command, ov_requestdata=ov_requestdata});
+                        }
                     }
                 }
                 else
@@ -213,7 +216,11 @@ namespace mivevio.reader.pcsc
                         {
                             break;
                         }
-                        SmartCardCommandData requestedCommand = commanderData[thread_id].Dequeue();
+                        SmartCardCommandData requestedCommand;
+                        lock (commanderData[thread_id])
+                        {
+                            requestedCommand = commanderData[thread_id].Dequeue();
+                        }
                         if (!string.IsNullOrWhiteSpace(requestedCommand.command.usedreader) && InstanceReaders.ContainsKey(requestedCommand.command.usedreader))
                         {
                             var response = InstanceReaders[requestedCommand.command.usedreader].PerformCardCommand(requestedCommand.command, requestedCommand.ov_requestdata);
@@ -338,6 +345,12 @@ namespace mivevio.reader.pcsc
                     sCardMonitor.MonitorException -= cardMonitorException;
                     sCardMonitor.Dispose();
                 }
+                deviceMonitor = null;
+            }
+            if (sCardContext != null)
+            {
+                sCardContext.Dispose();
+                sCardContext = null;
             }
         }
 
@@ -659,6 +672,7 @@ namespace mivevio.reader.pcsc
                 {
                     if(oveCnt == 20)
                     {
+                        ShutdownReaderFinder();
                         InitReaderFinder();
                         oveCnt = 0;
                         if (this.PCSCLoaded)
@@ -680,6 +694,7 @@ namespace mivevio.reader.pcsc
         public void Start()
         {
             Status = GatewayStatus.OnLineStarting;
+            AppRunning = true;
             // The configured thread count is used only when it is above 2. Otherwise the default
             // of 5 applies.
             if (DataManager.Configuration.maxthreads > 2)

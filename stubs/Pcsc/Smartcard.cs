@@ -18,7 +18,7 @@ namespace syrotor.smartcard.api.Smartcard
 
     public interface IContextFactory { ISCardContext Establish(SCardScope scope); }
 
-    public interface ISCardContext { ICardReader ConnectReader(string readerName, SCardShareMode mode, SCardProtocol preferredProtocol); }
+    public interface ISCardContext : IDisposable { ICardReader ConnectReader(string readerName, SCardShareMode mode, SCardProtocol preferredProtocol); }
 
     public interface ICardReader
     {
@@ -62,6 +62,11 @@ namespace syrotor.smartcard.api.Smartcard
             var protocol = mode == SCardShareMode.Direct ? SCardProtocol.Unset : (preferredProtocol == SCardProtocol.T0 ? SCardProtocol.T0 : SCardProtocol.T1);
             return new StandInCardReader(readerName, card, protocol);
         }
+
+        /// <summary>
+        /// A stand-in context holds no handle, so there is nothing to release.
+        /// </summary>
+        public void Dispose() { }
     }
 
     internal class StandInCardReader : ICardReader
