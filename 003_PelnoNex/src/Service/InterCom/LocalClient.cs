@@ -53,20 +53,22 @@ namespace PelnoNex.Service.InterCom
                 if (HandleBinaryReader(message))
                 {
                 TransferConainter tc = new TransferConainter((FenveNor.Tacho.CommandCode)_baseCommand, _br);
+                    byte[] rest = _rd;
                     BRCleanUp();
                 byte[] msg = ClientInternal.ClientInterpretor.processCommand(tc, ConnectionIndex);
                     if (msg != null && msg.Length > 0)
                     { 
                         connection.PushMessage(msg);
                     }
-                    if (_rd != null && _rd.Length > 0)
+                    if (rest != null && rest.Length > 0)
                     { 
                         do
                         {
-                            if (HandleBinaryReader(_rd))
+                            if (HandleBinaryReader(rest))
                             {
 
                             TransferConainter _tc = new TransferConainter((FenveNor.Tacho.CommandCode)_baseCommand, _br);
+                                rest = _rd;
                                 BRCleanUp();
                             byte[] _msg = ClientInternal.ClientInterpretor.processCommand(_tc, ConnectionIndex);
                                 if (_msg != null && _msg.Length > 0)
@@ -77,7 +79,7 @@ namespace PelnoNex.Service.InterCom
                             }
                             else
                                 break;
-                        } while (_rd != null && _rd.Length > 0);
+                        } while (rest != null && rest.Length > 0);
                     }
                 }
 
