@@ -542,7 +542,8 @@ namespace PelnoNex
                         // and OnStop through the Do wrappers. It stops once a line reading exactly
                         // "exit" is entered.
                         ServiceContainer.DoOnStart(args);
-                        while (Console.ReadLine() != "exit") ;
+                        string consoleline;
+                        while ((consoleline = Console.ReadLine()) != "exit") { if (consoleline == null) Thread.Sleep(Timeout.Infinite); }
                         ServiceContainer.DoOnStop();
                     }
                 }
