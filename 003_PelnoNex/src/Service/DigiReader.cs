@@ -129,93 +129,93 @@ namespace PelnoNex.Service
                                     {
                                         try
                                         {
-                                        // The DigiDown subfolders are taken whole, while the
-                                        // download folder yields only *.DDD files.
-                                        foreach (string DigiFile in (VDOSD ? Directory.GetFiles(drD, "*.DDD") : Directory.GetFiles(drD)))
-                                        {
-                                            if (Internal.ThreadsActive == false || Aktiv == false) { break; }
-                                            try
+                                            // The DigiDown subfolders are taken whole, while the
+                                            // download folder yields only *.DDD files.
+                                            foreach (string DigiFile in (VDOSD ? Directory.GetFiles(drD, "*.DDD") : Directory.GetFiles(drD)))
                                             {
-                                            FileInfo fil = new FileInfo(DigiFile);
-
-
-                                            // Only items with PhaseState true are offered for
-                                            // upload. Any other file is left on the drive
-                                            // untouched and is found again on the next pass.
-                                            UploadHelperItem uphi = DDDHelper.TryGet(DigiFile,false,true);
-
-                                            if (uphi.PhaseState == true)
-                                            {
-                                                //possible upload !!
-                                                bool uploaded = true;
-                                              
-                                                if (OnDigiFileUpload != null )
+                                                if (Internal.ThreadsActive == false || Aktiv == false) { break; }
+                                                try
                                                 {
-                                                    if (OnDigiFileUpload(st,uphi) == false) { uploaded = false; }
-                                                    
-                                                }
+                                                    FileInfo fil = new FileInfo(DigiFile);
 
-                                                if (uploaded == true)
-                                                {
-                                                    // t2wafac 1 moves the file into the archive, 0
-                                                    // deletes it, and any other value leaves it on the
-                                                    // drive.
-                                                    if (Internal.CfgMan.GenCfg.t2wafac == 1)
+
+                                                    // Only items with PhaseState true are offered for
+                                                    // upload. Any other file is left on the drive
+                                                    // untouched and is found again on the next pass.
+                                                    UploadHelperItem uphi = DDDHelper.TryGet(DigiFile,false,true);
+
+                                                    if (uphi.PhaseState == true)
                                                     {
-                                                        if (Directory.Exists(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + "CARD" + Program.DirectorySeparatorChar) == false) { Directory.CreateDirectory(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + "CARD" + Program.DirectorySeparatorChar); }
-                                                        if (Directory.Exists(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + "VU" + Program.DirectorySeparatorChar) == false) { Directory.CreateDirectory(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + "VU" + Program.DirectorySeparatorChar); }
-                                                        
-                                                        // For example, a VU item with Number 123 from a
-                                                        // DigiDown drive ends up under
-                                                        // DataDir\Archiv\VU\123\DigiDown\.
-                                                        string DT = "CARD" + Program.DirectorySeparatorChar + uphi.Number;
-                                                        if (uphi.Uplf.File.Type == EquipmentType.VehicleUnit) { DT = "VU" + Program.DirectorySeparatorChar + uphi.Number; }
-                                                        
-                                                        
-                                                        if (Directory.Exists(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + DT + Program.DirectorySeparatorChar) == false) { Directory.CreateDirectory(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + DT + Program.DirectorySeparatorChar); }
-
-                                                        if (Directory.Exists(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + DT + Program.DirectorySeparatorChar + st.detecteddrivetype + Program.DirectorySeparatorChar) == false) { Directory.CreateDirectory(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + DT + Program.DirectorySeparatorChar + st.detecteddrivetype + Program.DirectorySeparatorChar); }
-
-                                                        string Runt = Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + DT + Program.DirectorySeparatorChar + st.detecteddrivetype + Program.DirectorySeparatorChar;
-                                                       string Search = "{TRCNO}" + fil.Name;
-                                                        
-                                                        // A name clash gets a counter prefix: with file.DDD
-                                                        // taken, the target becomes (1)file.DDD, then
-                                                        // (2)file.DDD, and so on.
-                                                        string Target = Runt + Search.Replace("{TRCNO}", "");
-                                                        if (File.Exists(Target) == true) {
-
-                                                            int Dpl = 1;
-                                                            do
-                                                            {
-                                                                Target = Runt + Search.Replace("{TRCNO}", "(" + Dpl.ToString() + ")");
-                                                                if (File.Exists(Target) == false) { break; }
-                                                                Dpl++;
-                                                            } while (Internal.ThreadsActive == true && File.Exists(Target) == true);
+                                                        //possible upload !!
+                                                        bool uploaded = true;
+                                              
+                                                        if (OnDigiFileUpload != null )
+                                                        {
+                                                            if (OnDigiFileUpload(st,uphi) == false) { uploaded = false; }
+                                                    
                                                         }
 
-                                                        // On shutdown the file loop is left without moving
-                                                        // anything, so the file stays on the drive.
-                                                        if (Internal.ThreadsActive == false) { break; }
+                                                        if (uploaded == true)
+                                                        {
+                                                            // t2wafac 1 moves the file into the archive, 0
+                                                            // deletes it, and any other value leaves it on the
+                                                            // drive.
+                                                            if (Internal.CfgMan.GenCfg.t2wafac == 1)
+                                                            {
+                                                                if (Directory.Exists(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + "CARD" + Program.DirectorySeparatorChar) == false) { Directory.CreateDirectory(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + "CARD" + Program.DirectorySeparatorChar); }
+                                                                if (Directory.Exists(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + "VU" + Program.DirectorySeparatorChar) == false) { Directory.CreateDirectory(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + "VU" + Program.DirectorySeparatorChar); }
+                                                        
+                                                                // For example, a VU item with Number 123 from a
+                                                                // DigiDown drive ends up under
+                                                                // DataDir\Archiv\VU\123\DigiDown\.
+                                                                string DT = "CARD" + Program.DirectorySeparatorChar + uphi.Number;
+                                                                if (uphi.Uplf.File.Type == EquipmentType.VehicleUnit) { DT = "VU" + Program.DirectorySeparatorChar + uphi.Number; }
+                                                        
+                                                        
+                                                                if (Directory.Exists(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + DT + Program.DirectorySeparatorChar) == false) { Directory.CreateDirectory(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + DT + Program.DirectorySeparatorChar); }
 
-                                                        // The move takes the file off the drive, so it is
-                                                        // not offered again.
-                                                        fil.MoveTo(Target);
+                                                                if (Directory.Exists(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + DT + Program.DirectorySeparatorChar + st.detecteddrivetype + Program.DirectorySeparatorChar) == false) { Directory.CreateDirectory(Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + DT + Program.DirectorySeparatorChar + st.detecteddrivetype + Program.DirectorySeparatorChar); }
 
+                                                                string Runt = Internal.DataDir + "Archiv" + Program.DirectorySeparatorChar + DT + Program.DirectorySeparatorChar + st.detecteddrivetype + Program.DirectorySeparatorChar;
+                                                               string Search = "{TRCNO}" + fil.Name;
+                                                        
+                                                                // A name clash gets a counter prefix: with file.DDD
+                                                                // taken, the target becomes (1)file.DDD, then
+                                                                // (2)file.DDD, and so on.
+                                                                string Target = Runt + Search.Replace("{TRCNO}", "");
+                                                                if (File.Exists(Target) == true) {
+
+                                                                    int Dpl = 1;
+                                                                    do
+                                                                    {
+                                                                        Target = Runt + Search.Replace("{TRCNO}", "(" + Dpl.ToString() + ")");
+                                                                        if (File.Exists(Target) == false) { break; }
+                                                                        Dpl++;
+                                                                    } while (Internal.ThreadsActive == true && File.Exists(Target) == true);
+                                                                }
+
+                                                                // On shutdown the file loop is left without moving
+                                                                // anything, so the file stays on the drive.
+                                                                if (Internal.ThreadsActive == false) { break; }
+
+                                                                // The move takes the file off the drive, so it is
+                                                                // not offered again.
+                                                                fil.MoveTo(Target);
+
+                                                            }
+
+
+                                                            if (Internal.CfgMan.GenCfg.t2wafac == 0)
+                                                            {
+                                                                fil.Delete();
+                                                            }
+
+                                                        }
                                                     }
-
-
-                                                    if (Internal.CfgMan.GenCfg.t2wafac == 0)
-                                                    {
-                                                        fil.Delete();
-                                                    }
-
                                                 }
+                                                catch (IOException) { }
+                                                catch (UnauthorizedAccessException) { }
                                             }
-                                            }
-                                            catch (IOException) { }
-                                            catch (UnauthorizedAccessException) { }
-                                        }
                                         }
                                         catch (IOException) { }
                                         catch (UnauthorizedAccessException) { }
