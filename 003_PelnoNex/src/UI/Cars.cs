@@ -12,7 +12,7 @@ using FenveNor;
 using FenveNor.Tacho.Commands;
 using FenveNor.Tacho.NCommands;
 
-using nav.zipi;
+using Ionic.Zip;
 
 using nav.DDD;
 

@@ -11,7 +11,7 @@ using nav.logging;
 using nav.reader.ini;
 
 using nav.DDD;
-using nav.zipi;
+using Ionic.Zip;
 using nav.namedpipes;
 
 using FenveNor.Tacho;
