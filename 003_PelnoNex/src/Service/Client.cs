@@ -243,20 +243,16 @@ namespace PelnoNex.Service
                             TransferConainter tx = new TransferConainter((CommandCode)this._baseCommand, this._br);
                             byte[] rest = this._rd;
                             BRCleanUp();
-                            this._rd = rest;
                             processCommand(tx);
-                            if (this._rd != null && this._rd.Length > 0)
+                            if (rest != null && rest.Length > 0)
                             {
-                                while (this._rd != null && this._rd.Length > 0)
+                                while (rest != null && rest.Length > 0)
                                 {
-                                    byte[] next = this._rd;
-                                    this._rd = null;
-                                    if (HandleBinaryReader(next))
+                                    if (HandleBinaryReader(rest))
                                     {
                                         tx = new TransferConainter((CommandCode)this._baseCommand, this._br);
                                         rest = this._rd;
                                         BRCleanUp();
-                                        this._rd = rest;
                                         processCommand(tx);
                                     }
                                     else break;

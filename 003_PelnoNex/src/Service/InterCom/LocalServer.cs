@@ -59,24 +59,20 @@ namespace PelnoNex.Service.InterCom
                     TransferConainter tc = new TransferConainter((FenveNor.Tacho.CommandCode)_baseCommand, _br);
                         byte[] rest = _rd;
                         BRCleanUp();
-                        _rd = rest;
                     byte[] msg = Host.processInterComCommand(tc, client.Name, true);
                         if (msg != null && msg.Length > 0)
                         {
                             client.PushMessage(msg);
                         }
-                        if(_rd != null && _rd.Length > 0)
+                        if(rest != null && rest.Length > 0)
                         { 
                             do
                             {
-                                byte[] pending = _rd;
-                                _rd = null;
-                                if (HandleBinaryReader(pending))
+                                if (HandleBinaryReader(rest))
                                 {
                                 TransferConainter _tc = new TransferConainter((FenveNor.Tacho.CommandCode)_baseCommand, _br);
-                                    byte[] _rest = _rd;
+                                    rest = _rd;
                                     BRCleanUp();
-                                    _rd = _rest;
                                 byte[] _msg = Host.processInterComCommand(_tc, client.Name, true);
                                     if (_msg != null && _msg.Length > 0)
                                     {
@@ -86,7 +82,7 @@ namespace PelnoNex.Service.InterCom
                                 }
                                 else
                                     break;
-                            } while (_rd != null && _rd.Length > 0);
+                            } while (rest != null && rest.Length > 0);
                         }
                     }
 
