@@ -216,33 +216,18 @@ namespace PelnoNex.Service.Connections
         /// </summary>
         internal Boolean HandleIncomingData(byte[] message, String handler, Boolean namedpipe)
         {
-            if (!String.IsNullOrWhiteSpace(handler))
+            // A blank handler is passed on as "*".
+            if (String.IsNullOrWhiteSpace(handler)) handler = "*";
+            ReaderConTrameDataHandler frameHandler;
+            lock (_FrameHandlers)
             {
-                ReaderConTrameDataHandler frameHandler;
-                lock (_FrameHandlers)
+                if (!_FrameHandlers.TryGetValue(handler, out frameHandler))
                 {
-                    if (!_FrameHandlers.TryGetValue(handler, out frameHandler))
-                    {
-                        frameHandler = new ReaderConTrameDataHandler();
-                        _FrameHandlers[handler] = frameHandler;
-                    }
+                    frameHandler = new ReaderConTrameDataHandler();
+                    _FrameHandlers[handler] = frameHandler;
                 }
-                return (frameHandler.HandleIncomingData(message, handler, namedpipe));
             }
-            else
-            {
-                ReaderConTrameDataHandler sharedHandler;
-                lock (_FrameHandlers)
-                {
-                    if (!_FrameHandlers.TryGetValue("*", out sharedHandler))
-                    {
-                        sharedHandler = new ReaderConTrameDataHandler();
-                        _FrameHandlers["*"] = sharedHandler;
-                    }
-                }
-                // A blank handler is passed on as "*".
-                return (sharedHandler.HandleIncomingData(message, "*", namedpipe));
-            }
+            return (frameHandler.HandleIncomingData(message, handler, namedpipe));
         }
     }
 }
