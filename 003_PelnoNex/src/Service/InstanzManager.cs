@@ -1533,14 +1533,12 @@ namespace PelnoNex.Service
         private void UpdateCfgWarnungs()
         {
             string sig = GetWarningsSignature();
-            if (LastReportWarnings != CfgWarnList.Count || sig != LastReportWarningsSig)
+            if (sig != LastReportWarningsSig)
             {
                 iSendDataToProfil(null, CfgWarnList);
-                LastReportWarnings = CfgWarnList.Count;
                 LastReportWarningsSig = sig;
             }
         }
-        private int LastReportWarnings = 0;
         private string LastReportWarningsSig = "";
         private string GetWarningsSignature()
         {
