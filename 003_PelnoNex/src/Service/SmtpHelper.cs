@@ -53,20 +53,15 @@ namespace PelnoNex.Service
         /// </summary>
         private static bool CheckResponse(Socket socket, int expectedCode)
         {
-            const int responseTimeoutMs = 30000;
-            int waitedMs = 0;
-            while (socket.Available == 0)
+            // Poll waits up to 30 s for a reply; a socket that is readable with nothing to read
+            // was closed by the server.
+            if (!socket.Poll(30000000, SelectMode.SelectRead))
             {
-                if (socket.Poll(0, SelectMode.SelectRead) && socket.Available == 0)
-                {
-                    throw new SocketException((int)SocketError.ConnectionReset);
-                }
-                if (waitedMs >= responseTimeoutMs)
-                {
-                    throw new SocketException((int)SocketError.TimedOut);
-                }
-                Thread.Sleep(100);
-                waitedMs += 100;
+                throw new SocketException((int)SocketError.TimedOut);
+            }
+            if (socket.Available == 0)
+            {
+                throw new SocketException((int)SocketError.ConnectionReset);
             }
             byte[] buffer = new byte[0x400];
             socket.Receive(buffer, 0, socket.Available, SocketFlags.None);
