@@ -50,6 +50,14 @@ namespace Tests
         }
 
         [Fact]
+        public void ThousandthsAreWrittenAsScaledShorts()
+        {
+            Assert.Equal(1.5, DataConverter.BytesToDoubleShortD(DataConverter.DoubleToBytesShortD(1.5)));
+            Assert.Equal(new[] { 1.25, -2.5 }, DataConverter.BytesToDoubleShortD2(DataConverter.Double2ToBytesShortD(1.25, -2.5)));
+            Assert.Equal(new[] { 0.5, 3.125 }, DataConverter.BytesToDoubleShortDANZ2(DataConverter.Double2ToBytesShortDANZ(new List<double> { 0.5, 3.125 })));
+        }
+
+        [Fact]
         public void ProtRoundTripsFlaggedFields()
         {
             var date = new DateTime(2024, 2, 29, 13, 14, 15);
@@ -191,6 +199,8 @@ namespace Tests
             Assert.Equal(new byte[] { 0x00, 0xB0, 0x01, 0x23, 0x00 }, rb.BinaryCommand);
             Assert.Equal(new byte[] { 0x00, 0x2A, 0x9E, 0x9A, 0x80 }, new CommandApdu(0x00, 0x2A, 0x9E, 0x9A, 0x80).BinaryCommand);
             Assert.Equal(new byte[] { 0x00, 0xA4, 0x02, 0x0C, 0x02, 0x05, 0x01 }, SmartCardApduBuilder.GetSelectFileCommand(new byte[] { 0x05, 0x01 }).ToCommandApdu().BinaryCommand);
+            var wire = "{\"cla\":0,\"ins\":176,\"p1p2\":291,\"usep1p2\":true,\"le\":256,\"usele\":true}".DeserializeToClass<SmartCardApduCommand>();
+            Assert.Equal(new byte[] { 0x00, 0xB0, 0x01, 0x23, 0x00 }, wire.ToCommandApdu().BinaryCommand);
         }
 
         [Fact]

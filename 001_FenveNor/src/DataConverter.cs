@@ -368,8 +368,8 @@ namespace FenveNor
             Int16 iret2 = 0;
 
 
-            shortTryParse(d1.ToString().Replace('.', ',').Split(',')[1], out  iret);
-            shortTryParse(d2.ToString().Replace('.', ',').Split(',')[1], out  iret2);
+            shortTryParse(d1.ToString().Replace('.', ',').Split(',')[0], out  iret);
+            shortTryParse(d2.ToString().Replace('.', ',').Split(',')[0], out  iret2);
 
 
             RET.AddRange(setbytes_2(iret, true));
@@ -465,7 +465,7 @@ namespace FenveNor
                 double d2 = (double)d * 1000;
 
                 Int16 iret = 0;
-                shortTryParse(d2.ToString().Replace('.', ',').Split(',')[1], out  iret);
+                shortTryParse(d2.ToString().Replace('.', ',').Split(',')[0], out  iret);
                 RET.AddRange(setbytes_2(iret, true));
             }
             
@@ -738,7 +738,7 @@ namespace FenveNor
             Int16 iret = 0;
 
 
-            shortTryParse(d1.ToString().Replace('.', ',').Split(',')[1], out  iret);
+            shortTryParse(d1.ToString().Replace('.', ',').Split(',')[0], out  iret);
 
 
             RET.AddRange(setbytes_2(iret,true));

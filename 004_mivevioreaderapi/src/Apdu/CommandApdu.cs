@@ -41,8 +41,9 @@ namespace mivevio.reader.api.Apdu
         }
 
         /// <summary>
-        /// Takes the fields whose UseX flag is set. Under T=0 a command that sends data carries no
-        /// Le: the card announces its answer with 61xx instead.
+        /// Takes the fields whose UseX flag is set; with UseP1P2, P1 and P2 are the high and low byte
+        /// of P1P2. Under T=0 a command that sends data carries no Le: the card announces its answer
+        /// with 61xx instead.
         /// </summary>
         public CommandApdu(SmartCardApduCommand cmd, bool useT0)
         {
@@ -50,6 +51,11 @@ namespace mivevio.reader.api.Apdu
             INS = cmd.INS;
             P1 = cmd.P1;
             P2 = cmd.P2;
+            if (cmd.UseP1P2)
+            {
+                P1 = (byte)(cmd.P1P2 >> 8);
+                P2 = (byte)cmd.P1P2;
+            }
             if (cmd.UseData && cmd.Data != null && cmd.Data.Length > 0)
                 Data = cmd.Data;
             Le = cmd.Le;

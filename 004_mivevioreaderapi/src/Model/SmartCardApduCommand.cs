@@ -44,7 +44,7 @@ namespace mivevio.reader.api.Model
         public bool UseP2 { get; set; }
 
         [DataMember(Name = "p1p2", EmitDefaultValue = false)]
-        public byte P1P2 { get; set; }
+        public int P1P2 { get; set; }
 
         [DataMember(Name = "usep1p2", EmitDefaultValue = false)]
         public bool UseP1P2 { get; set; }
