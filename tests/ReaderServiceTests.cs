@@ -264,6 +264,19 @@ namespace Tests
                 var login = Encoding.UTF8.GetString(frame.GetRawData()).DeserializeToClass<Event>();
                 Assert.Equal("login", login.@event);
                 Assert.Null(login.data.DeserializeToClass<Login>().authtoken);
+                // a frame cut off when the pipe drops is not continued by the next connection's bytes
+                peer.PushMessage(request.Take(4).ToArray());
+                Thread.Sleep(500);
+                server.Stop();
+                peer = null;
+                lock (received) received.Clear();
+                server = new NamedPipeServer<byte[]>("NorvezoTCReaders", null);
+                server.ClientConnected += c => peer = c;
+                server.ClientMessage += (c, m) => { lock (received) received.AddRange(m); };
+                server.Start();
+                StandIn.Wait(() => peer != null, 20);
+                peer.PushMessage(request);
+                StandIn.Wait(() => { lock (received) return new Transferdata().AppendData(received.ToArray()); });
             }
             finally
             {

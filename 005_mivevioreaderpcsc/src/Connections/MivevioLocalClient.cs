@@ -31,8 +31,9 @@ namespace mivevio.reader.pcsc.Connections
         }
         void _client_Disconnected(NamedPipeConnection<byte[], byte[]> connection) {
             // Only the disconnect clears ReadyForData; nothing here sets it back, so the host is
-            // expected to do that.
+            // expected to do that. A frame cut off by the drop is dropped with it.
             this.ReadyForData = false;
+            ResetFrames();
             AddLine("_client_Disconnected: " + connection.Name);
         }
         void _client_Error(Exception exception) {

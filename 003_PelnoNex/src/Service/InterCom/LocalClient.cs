@@ -38,6 +38,8 @@ namespace PelnoNex.Service.InterCom
 
         private void _client_Disconnected(NamedPipeConnection<byte[], byte[]> connection)
         {
+            // A frame cut off by the drop must not join the bytes of the next connection.
+            BRCleanUp();
             if(ClientInternal.ClientInterpretor != null)
                 ClientInternal.ClientInterpretor.Disconnected(connection.Name, ConnectionIndex);
             AddLine("_client_Disconnected: " + connection.Name);
