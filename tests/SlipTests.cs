@@ -23,6 +23,14 @@ namespace Tests
         }
 
         [Fact]
+        public void ClientBroadcastCarriesItsMessage()
+        {
+            var sent = new InterStructcs.ClientChatEvent { State = InterStructcs.ClientChatState.ClientBroadcastMessage, Date = new DateTime(2026, 12, 17, 8, 0, 0), Message = "Hallo" };
+            int pointer = 0;
+            Assert.Equal("Hallo", new InterStructcs.ClientChatEvent(sent.GetSendData(), ref pointer).Message);
+        }
+
+        [Fact]
         public void BinaryReaderListReachesTheReaderListHandler()
         {
             var list = new InterStructcs.ReaderFindereEvent { Code = InterStructcs.ReaderFindereEventCode.FinderCompleted, AvReader = new System.Collections.Generic.List<ExtReaderList> { new ExtReaderList { name = "R1", virtual_index = "v1", Verified = true } } };
@@ -175,6 +183,23 @@ namespace Tests
                 form.Show();
                 Assert.Equal("Fuhrpark Nord", TrayTests.Private<TextBox>(form, "t_desc").Text);
                 Assert.True(TrayTests.Private<CheckBox>(form, "smtp_ac").Checked);
+            }
+        }
+
+        [Fact]
+        public void PassedCheckOfUnchangedCredentialsDoesNotPassALaterChange()
+        {
+            var profile = new InstanzConfig { pid = "p1", name = "Profil 1", login_usr = "max", login_mno = "1000", login_pw = "x", SmtpRecipients = "" };
+            var parent = new BasicInstanzConfiguration.BasicParentInfo { smtp_ac = true, SmtpWarnings = new bool[20], smtp_replicant = "", Readers = new Dictionary<string, PelnoNex.Service.InterCom.InterStructcs.JsonData.ReaderStateEvent>(), alocated_cards = new List<string>() };
+            using (var form = new BasicInstanzConfiguration(profile, parent))
+            {
+                form.Show();
+                var tick = form.GetType().GetMethod("t_chstate_Tick", BindingFlags.Instance | BindingFlags.NonPublic);
+                form.GetType().GetMethod("wsClient_OnCloseEvent", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { (ushort)1000, "authok" });
+                tick.Invoke(form, new object[] { null, EventArgs.Empty });
+                TrayTests.Private<TextBox>(form, "opt_pwd1").Text = TrayTests.Private<TextBox>(form, "opt_pwd2").Text = "neu";
+                tick.Invoke(form, new object[] { null, EventArgs.Empty });
+                Assert.True(form.NeedNewCheckUserData);
             }
         }
     }

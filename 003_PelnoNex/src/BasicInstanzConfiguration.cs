@@ -966,10 +966,16 @@ namespace PelnoNex
             }
         }
 
+        /// <summary>
+        /// Asking for a new check voids a check that passed before it.
+        /// </summary>
         public bool NeedNewCheckUserData
         {
-            get;set;
+            get { return mNeedNewCheckUserData; }
+            set { mNeedNewCheckUserData = value; if (value) { mAuthTestState = false; } }
         }
+
+        private bool mNeedNewCheckUserData = false;
 
         private int mLastFCount = 0;
 

@@ -112,32 +112,32 @@ namespace PelnoNex.Service
                 return;
             }
 
-            using (MailMessage mail = new MailMessage(Sender, mailTO[0], subject, content))
+            // The message stays alive while the send runs; smtp_cl_SendCompleted disposes it.
+            MailMessage mail = new MailMessage(Sender, mailTO[0], subject, content);
+            // The first address goes into the constructor and the rest are appended.
+            for (int i = 1; i < mailTO.Length; i++) { mail.To.Add(mailTO[i]); }
+
+            CurrentSending = true;
+
+            try
             {
-                // The first address goes into the constructor and the rest are appended.
-                for (int i = 1; i < mailTO.Length; i++) { mail.To.Add(mailTO[i]); }
+                object userState = mail;
+                smtp_cl.SendAsync(mail, userState);
 
-                CurrentSending = true;
-
-                try
-                {
-                    object userState = "tmsg";
-                    smtp_cl.SendAsync(mail, userState);
-
-                    // "Senden ..." only confirms the send was queued. The result arrives later in
-                    // smtp_cl_SendCompleted.
-                    if (OnStateChange != null) { OnStateChange(2, true, false, false, "Senden ..."); }
-                }
-                catch (Exception ex)
-                {
-                    if (OnStateChange != null) { OnStateChange(2, false, true, false, "Senden fehlgeschlagen: " + ex.Message); }
-                }
+                // "Senden ..." only confirms the send was queued. The result arrives later in
+                // smtp_cl_SendCompleted.
+                if (OnStateChange != null) { OnStateChange(2, true, false, false, "Senden ..."); }
+            }
+            catch (Exception ex)
+            {
+                if (OnStateChange != null) { OnStateChange(2, false, true, false, "Senden fehlgeschlagen: " + ex.Message); }
             }
         }
 
         private void smtp_cl_SendCompleted(object sender, AsyncCompletedEventArgs e)
         {
             CurrentSending = false;
+            ((MailMessage)e.UserState).Dispose();
 
             // A cancelled send reports nothing, so listeners receive no final event for it.
             if (e.Cancelled == false)

@@ -398,8 +398,8 @@ namespace PelnoNex.Service
                             else if (mCardType == 4)
                             {
                                 // Company cards run the company identification step before
-                                // finalizing. That step needs IdentificationData, which is set
-                                // only after this branch, at the end of the method.
+                                // finalizing. That step works on the card hash and holder details
+                                // set above, not on IdentificationData.
                                 _handler.HandleCompanyCardIdentify();
                                 _handler.FinalizeTachoCard();
                                 SmartCardCommand cmdf999 = _handler.BuildBaseCommand("disconnect", "disconnect");

@@ -1531,9 +1531,9 @@ namespace PelnoNex.Service.InterCom
                             }
                         }
                     }
-                    // The message is read for Client2ClientMessage, ServerBroadcastMessage and the
-                    // three file states. This set must stay identical to the one in GetSendData.
-                    if (this.State == ClientChatState.Client2ClientMessage || this.State == ClientChatState.ServerBroadcastMessage || this.State == ClientChatState.ClientBroadcastFile || this.State == ClientChatState.ServerBroadcastFile || this.State == ClientChatState.Client2ClientFile)
+                    // The message is read for the three message states and the three file states.
+                    // This set must stay identical to the one in GetSendData.
+                    if (this.State == ClientChatState.Client2ClientMessage || this.State == ClientChatState.ServerBroadcastMessage || this.State == ClientChatState.ClientBroadcastMessage || this.State == ClientChatState.ClientBroadcastFile || this.State == ClientChatState.ServerBroadcastFile || this.State == ClientChatState.Client2ClientFile)
                     {
                         this.Message = FenveNor.DataConverter.BytesToSString(Data, ref Pointer);
                     }
@@ -1588,7 +1588,7 @@ namespace PelnoNex.Service.InterCom
                         data = FenveNor.DataConverter.AppendArrays(data, i.GetSendData());
                     }
                 }
-                if (this.State == ClientChatState.Client2ClientMessage || this.State == ClientChatState.ServerBroadcastMessage || this.State == ClientChatState.ClientBroadcastFile || this.State == ClientChatState.ServerBroadcastFile || this.State == ClientChatState.Client2ClientFile)
+                if (this.State == ClientChatState.Client2ClientMessage || this.State == ClientChatState.ServerBroadcastMessage || this.State == ClientChatState.ClientBroadcastMessage || this.State == ClientChatState.ClientBroadcastFile || this.State == ClientChatState.ServerBroadcastFile || this.State == ClientChatState.Client2ClientFile)
                 {
                     data = FenveNor.DataConverter.AppendArrays(data, FenveNor.DataConverter.SStringToBytes(this.Message));
                 }
