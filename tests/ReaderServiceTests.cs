@@ -245,12 +245,17 @@ namespace Tests
         public void NamedPipeClientExchangesFrames()
         {
             StandIn.UseConfiguration(1);
-            var server = new NamedPipeServer<byte[]>("NorvezoTCReaders", null);
             var received = new List<byte>();
             NamedPipeConnection<byte[], byte[]> peer = null;
-            server.ClientConnected += c => peer = c;
-            server.ClientMessage += (c, m) => { lock (received) received.AddRange(m); };
-            server.Start();
+            NamedPipeServer<byte[]> Serve()
+            {
+                var pipe = new NamedPipeServer<byte[]>("NorvezoTCReaders", null);
+                pipe.ClientConnected += c => peer = c;
+                pipe.ClientMessage += (c, m) => { lock (received) received.AddRange(m); };
+                pipe.Start();
+                return pipe;
+            }
+            var server = Serve();
             var client = new mivevio.reader.pcsc.Connections.MivevioLocalClient { Host = new SyrotorServiceCore(), NamedPipe = true };
             try
             {
@@ -270,10 +275,7 @@ namespace Tests
                 server.Stop();
                 peer = null;
                 lock (received) received.Clear();
-                server = new NamedPipeServer<byte[]>("NorvezoTCReaders", null);
-                server.ClientConnected += c => peer = c;
-                server.ClientMessage += (c, m) => { lock (received) received.AddRange(m); };
-                server.Start();
+                server = Serve();
                 StandIn.Wait(() => peer != null, 20);
                 peer.PushMessage(request);
                 StandIn.Wait(() => { lock (received) return new Transferdata().AppendData(received.ToArray()); });
